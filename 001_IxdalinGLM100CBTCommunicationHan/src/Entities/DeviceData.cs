@@ -1,0 +1,9 @@
+namespace Ixdalin.GLM100C.BTCommunicationHandler.Entities
+{
+    class DeviceData
+    {
+
+        public DeviceData()
+        { }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Ixdalin.GLM100C.MTProtocolHandler
+{
+    public class UploadBlockPacket
+    {
+        public int BlockNumber { get; set; }
+        public UploadErrorCode ErrorCode { get; set; }
+
+        public UploadBlockPacket()
+        {
+        }
+    }
+}

@@ -1,0 +1,16 @@
+namespace Ixdalin.GLM100C.UI
+{
+    public enum SelectionOptions
+    {
+        None,
+        Web,
+        LocalDir,
+        LocalFirmware
+    }
+
+    internal struct MeasurementValue
+    {
+        public float FloatMeasurementValue;
+        public string StringMeasurementValue;
+    }
+}
