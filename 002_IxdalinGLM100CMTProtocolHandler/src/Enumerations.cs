@@ -15,6 +15,8 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
     public enum Status :int
     {
         Success = 0,
+        PacketOkNoError = Success,
+        NoError = Success,
         CommunicationTimeout = 1,
         ModeInvalid = 2,
         ChecksumError = 3,

@@ -82,20 +82,3 @@ namespace Ixdalin.GLM100C.Logger
     }
 }
 
-namespace Ixdalin.GLM100C.Logger
-{
-    public enum CommunicationOperations
-    {
-        Request = 1,
-        Response = 2
-    }
-    /// <summary>
-    /// Written by name into the Event Type column of ApplicationLogger.
-    /// </summary>
-    public enum AppEventType
-    {
-        Begin = 1,
-        End = 2,
-        Exception = 3
-    }
-}
