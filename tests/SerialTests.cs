@@ -12,7 +12,7 @@ namespace Ixdalin.GLM100C.Tests
     public class SerialTests
     {
         [DllImport("libc", SetLastError = true)]
-        private static extern int openpty(out int master, out int slave, byte[] name, IntPtr termios, IntPtr winsize);
+        internal static extern int openpty(out int master, out int slave, byte[] name, IntPtr termios, IntPtr winsize);
 
         [Fact]
         public void BytesGoBothWaysThroughAPseudoTerminal()

@@ -91,6 +91,10 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
         MiddleBlock = 1,
         LastBlock = 2,
         Reset = 3,
+        HEAD = FirstBlock,
+        COMMAND = MiddleBlock,
+        TAIL = LastBlock,
+        EMPTY = Reset,
     }
 
     public enum UploadErrorCode : int

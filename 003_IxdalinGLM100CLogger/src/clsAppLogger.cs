@@ -23,6 +23,8 @@ namespace Ixdalin.GLM100C.Logger
     public enum CommunicationOperations
     {
         Request = 1,
-        Response
+        Response,
+        WRITE = Request,
+        READ = Response
     };
 }
