@@ -10,6 +10,7 @@ using Xunit;
 namespace Ixdalin.GLM100C.Tests
 {
     /// <summary>The USB jobs, through CommunicationBridge as the main window drives it, against the simulated meter.</summary>
+    [Collection("bridge")]
     public class BridgeTests : IDisposable
     {
         private readonly CommunicationBridge bridge = CommunicationBridge.Instance;
