@@ -5,6 +5,7 @@ using Xunit;
 
 namespace Ixdalin.GLM100C.Tests
 {
+    [Collection("bridge")]
     public class ProtocolTests
     {
         private readonly MTProtocol protocol = new MTProtocol();

@@ -17,77 +17,32 @@ namespace Ixdalin.GLM100C.CommunicationHandler
     /// <summary>
     /// Class which acts as communication bridge for Bluetooth and MT Protocol Handlers.
     /// </summary>
-    public class BTCommunicationBridge : IBTCommunicationBridge
+    public partial class BTCommunicationBridge : IBTCommunicationBridge
     {
         #region Private Variables
         private static int lastIndex;
-        private const string m_sGLM50C = "GLM50C";
         private const string m_sGLM120C = "GLM 120 C";
         private const string m_sGLM150C = "GLM 150 C";
         private const string m_sGLM400C = "GLM400C";
         private const string m_sGLM400CL = "GLM400CL";
         private bool m_FirstRequest;
         private int m_MaxEntryIndex;
-        private IBTCommunication m_BTCommunicationObj = null;
-        private IMTProtocol m_MTProtocolObj = null;
-        private static BTCommunicationBridge m_BTCommBridgeObj;
         private bool isGLM120 = false;
         private bool isConnSuccess = false;
         #endregion
-        #region Public Variables
-        /// <summary>
-        /// Bluetooth Communication Bridge members
-        /// </summary>
-        public static BTCommunicationBridge Instance
-        {
-            get
-            {
-                if (null == m_BTCommBridgeObj)
-                {
-                    m_BTCommBridgeObj = new BTCommunicationBridge();
-                }
-                return m_BTCommBridgeObj;
-            }
-        }
-
-        public byte[] ReceivedBTData { get; set; }
         #region Events
         public event EventHandler<MeasurementListDataEventArgs> MeasurementListReceived;
-        public event EventHandler<BTMeasurementDataEventArgs> MeasurementDataReceived;
         public event EventHandler<BTSavedMeasurementDataEventArgs> SavedMeasurementDataReceived;
-        public event EventHandler<EventArgs> OnErrorDataReceived;
-        public event EventHandler<EventArgs> On80CmdDataReceived;
-        public event EventHandler<EventArgs> OnConnectClick;
-        public event EventHandler<EventArgs> OnBTDisConnect;
         public event EventHandler<BluetoothDeviceInformationEventArgs> BluetoothDeviceFound;
         #endregion
-        #endregion
 
-        public Dictionary<string, string> Devices = new Dictionary<string, string>();
         public Dictionary<string, string> BLEDevices = new Dictionary<string, string>();
          public DeviceInformationListItem selectedDeviceListItem { get; set; }
 
         public static bool classicConnected=false;
         public static bool bleConnected = false;
 
-        public static bool EnableAppLogger;
-        public static ApplicationLogger AppLogger;
-        
-        public static Dictionary<string, string> AvlDeviceList;
 
-        #region Constructor
-        /// <summary>
-        /// Ixdalin.GLM100C.CommunicationHandler.BTCommunicationBridge constructor.
-        /// </summary>
-        public BTCommunicationBridge()
-        {
-            m_BTCommunicationObj = new BTCommunication();
-            m_BTCommunicationObj.AppLogger = AppLogger;
-            m_BTCommunicationObj.EnableAppLogger= EnableAppLogger;
-
-            m_MTProtocolObj = new MTProtocol();
-        }
-        #endregion
 
         #region Public Functions
 
@@ -318,7 +273,6 @@ namespace Ixdalin.GLM100C.CommunicationHandler
                         Thread.Sleep(225);
                     }
                 }
-                Thread.CurrentThread.Abort();
             }  
             catch (ThreadAbortException exception){
                 Boolean val = Thread.CurrentThread.IsAlive; 
@@ -329,31 +283,6 @@ namespace Ixdalin.GLM100C.CommunicationHandler
             }
         }
 
-        private void OnBTDisconnect(object sender, EventArgs e)
-        {
-            if (EnableAppLogger && AppLogger != null)
-                AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName, MethodBase.GetCurrentMethod().Name, AppEventType.OnMethodEntry, string.Empty, string.Empty));
-            m_MTProtocolObj.Receive80aCmd -= On80aCommandReceived;
-            m_BTCommunicationObj.BTDataReceived -= OnBluetoothDataReceived;
-            m_MTProtocolObj.ParsedBluetoothDataReceived -= OnMeasureDataReceived;
-            m_MTProtocolObj.ParsedSavedDataReceived -= OnSavedDataReceived;
-            m_BTCommunicationObj.BTDisconnect -= OnBTDisconnect;
-            if (Ixdalin.GLM100C.CommunicationHandler.BTCommunicationBridge.Instance.OnBTDisConnect != null)
-                Ixdalin.GLM100C.CommunicationHandler.BTCommunicationBridge.Instance.OnBTDisConnect(this, new EventArgs());
-            if (EnableAppLogger && AppLogger != null)
-                AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName, System.Reflection.MethodBase.GetCurrentMethod().Name, AppEventType.OnMethodExit, string.Empty, string.Empty));
-        }
-
-        private void OnMeasureDataReceived(object sender, ParsedBTDataEventArgs e)
-        {
-            ReturnMeasurementToUI(e.Data);
-        }
-
-        private void ReturnMeasurementToUI(SyncContainerPacket syncContainerPacket)
-        {
-            if (Ixdalin.GLM100C.CommunicationHandler.BTCommunicationBridge.Instance.MeasurementDataReceived != null)
-                Instance.MeasurementDataReceived(this, new BTMeasurementDataEventArgs(syncContainerPacket));
-        }
 
         private void OnSavedDataReceived(object sender, ParsedBTDataExchangeEventArgs e)
         {
@@ -366,42 +295,6 @@ namespace Ixdalin.GLM100C.CommunicationHandler
                 Instance.SavedMeasurementDataReceived(this, new BTSavedMeasurementDataEventArgs(exchangeDataContainerPacket));
         }
 
-        private void OnBluetoothDataReceived(object sender, BTDataEventArgs e)
-        {
-            if (EnableAppLogger && AppLogger != null)
-                AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName, System.Reflection.MethodBase.GetCurrentMethod().Name, AppEventType.OnMethodEntry, string.Empty, string.Empty));
-            try
-            {
-                ReceivedBTData = e.Data;
-                m_MTProtocolObj.ParseBTMeasureData(ReceivedBTData);
-            }
-            catch (Exception ex)
-            {
-                if (EnableAppLogger && AppLogger != null)
-                    AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName, System.Reflection.MethodBase.GetCurrentMethod().Name, AppEventType.OnExceptionError, ex.Message, ex.StackTrace));
-                if (Ixdalin.GLM100C.CommunicationHandler.BTCommunicationBridge.Instance.OnErrorDataReceived != null)
-                    Instance.OnErrorDataReceived(this, new EventArgs());
-            }
-            if (EnableAppLogger && AppLogger != null)
-                AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName, System.Reflection.MethodBase.GetCurrentMethod().Name, AppEventType.OnMethodExit, string.Empty, string.Empty));
-        }
-
-        private void On80aCommandReceived(object sender, EventArgs e)
-        {
-            if (EnableAppLogger && AppLogger != null)
-                AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName, System.Reflection.MethodBase.GetCurrentMethod().Name, AppEventType.OnMethodEntry, string.Empty, string.Empty));
-            try
-            {
-                if (Ixdalin.GLM100C.CommunicationHandler.BTCommunicationBridge.Instance.On80CmdDataReceived != null)
-                    Instance.On80CmdDataReceived(this, new EventArgs());
-            }
-            catch
-            {
-                throw;
-            }
-            if (EnableAppLogger && AppLogger != null)
-                AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName, System.Reflection.MethodBase.GetCurrentMethod().Name, AppEventType.OnMethodExit, string.Empty, string.Empty));
-        }
 
         //To Discover bluetooth devices
         public void DiscoverBTDevices()
@@ -501,36 +394,6 @@ namespace Ixdalin.GLM100C.CommunicationHandler
                 AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName, System.Reflection.MethodBase.GetCurrentMethod().Name, AppEventType.OnMethodExit, string.Empty, string.Empty));
         }
         #endregion
-        //To check the device connection status
-        public bool DeviceConnStatus()
-        {
-            if (EnableAppLogger && AppLogger != null)
-                AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName, MethodBase.GetCurrentMethod().Name, AppEventType.OnMethodEntry, string.Empty, string.Empty));
-                            
-            return m_BTCommunicationObj.DeviceConnStatus();
-        }
-
-        //To disconnect bluetooth and events   
-        public bool DisconnectDevice()
-        {
-            if (EnableAppLogger && AppLogger != null)
-                AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName, MethodBase.GetCurrentMethod().Name, AppEventType.OnMethodEntry, string.Empty, string.Empty));
-                           
-            if (m_BTCommunicationObj.DisconnectDevice())
-            {
-                m_MTProtocolObj.Receive80aCmd -= On80aCommandReceived;
-                m_BTCommunicationObj.BTDataReceived -= OnBluetoothDataReceived;
-                m_MTProtocolObj.ParsedBluetoothDataReceived -= OnMeasureDataReceived;
-                m_MTProtocolObj.ParsedSavedDataReceived -= OnSavedDataReceived;
-                m_BTCommunicationObj.BTDisconnect -= OnBTDisconnect;
-                if (EnableAppLogger && AppLogger != null)
-                    AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName, System.Reflection.MethodBase.GetCurrentMethod().Name, AppEventType.OnMethodExit, string.Empty, string.Empty));
-                return true;
-            }
-            if (EnableAppLogger && AppLogger != null)
-                AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName, System.Reflection.MethodBase.GetCurrentMethod().Name, AppEventType.OnMethodExit, string.Empty, string.Empty));
-            return false;
-        }
         #endregion
     }
 }

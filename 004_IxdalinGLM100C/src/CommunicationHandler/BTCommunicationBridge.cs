@@ -21,7 +21,7 @@ using System.Net.Sockets;
 
 namespace Ixdalin.GLM100C.CommunicationHandler
 {
-    public class BTCommunicationBridge : IBTCommunicationBridge
+    public partial class BTCommunicationBridge : IBTCommunicationBridge
     {
 
         /// <summary>
@@ -114,95 +114,6 @@ namespace Ixdalin.GLM100C.CommunicationHandler
 
         }
         /// <summary>
-        /// Start Communication with the Devcie 
-        /// </summary>
-        /// <param name="deviceName">passing the device name that needs connect</param>
-        private void StartBTComm(string deviceName)
-        {
-            if (EnableAppLogger && null != AppLogger)
-            {
-                AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName,
-                                                                           MethodBase.GetCurrentMethod().Name,
-                                                                           AppEventType.Entry, string.Empty, string.Empty));
-            }
-
-            try
-            {
-                // If discovery has not run, AvlDeviceList is null and this throws
-                // NullReferenceException, and an unknown name throws KeyNotFoundException. Both
-                // are caught by the general catch below, logged and rethrown.
-                bool isDeviceConnected = m_BTCommunicationObj.Open(AvlDeviceList[deviceName]);
-                // For example, any name containing "GLM50C" yields true, while "glm50c" yields
-                // false because string.Contains is ordinal.
-                bool blnGLM50C = (deviceName.Contains(m_sGLM50C));
-                // When Open returns false, nothing is sent and no handler is attached, and the
-                // method returns normally without signalling a failure.
-                if (isDeviceConnected)
-                { 
-                    // The master command is sent right after the link opens, before any receive
-                    // handler is attached to the transport.
-                    byte[] receivedResult = m_MTProtocolObj.CreateLongCommandSetDeviceMaster(blnGLM50C);
-                    m_BTCommunicationObj.Send(receivedResult);
-
-                    // Each successful call adds another subscription of these handlers; the
-                    // handlers are removed again in OnBTDisconnect and DisconnectDevice.
-                    m_MTProtocolObj.Receive80aCmd += new EventHandler<EventArgs>(On80aCommandReceived);
-                    m_BTCommunicationObj.BTDataReceived += new EventHandler<BTDataEventArgs>(OnBluetoothDataReceived);
-                    m_BTCommunicationObj.BTDisconnect += new EventHandler<EventArgs>(OnBTDisconnect);
-                    m_MTProtocolObj.ParsedBluetoothDataReceived += new EventHandler<ParsedBTDataEventArgs>(OnMeasureDataReceived);
-                }
-
-            }
-            catch (SocketException ex)
-            {
-                if (EnableAppLogger && null != AppLogger)
-                {
-                    AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName,
-                                                                                MethodBase.GetCurrentMethod().Name,
-                                                                                AppEventType.Exception, ex.Message, ex.StackTrace));
-                }
-                // Every catch logs the exception and rethrows it, so the Exit log below runs only
-                // on the success path.
-                throw ex;
-            }
-            catch (FormatException ex)
-            {
-                if (EnableAppLogger && null != AppLogger)
-                {
-                    AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName,
-                                                                                MethodBase.GetCurrentMethod().Name,
-                                                                                AppEventType.Exception, ex.Message, ex.StackTrace));
-                }
-                throw ex;
-            }
-            catch (PlatformNotSupportedException ex)
-            {
-                if (EnableAppLogger && null != AppLogger)
-                {
-                    AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName,
-                                                                                MethodBase.GetCurrentMethod().Name,
-                                                                                AppEventType.Exception, ex.Message, ex.StackTrace));
-                }
-                throw ex;
-            }
-            catch (Exception ex)
-            {
-                if (EnableAppLogger && null != AppLogger)
-                {
-                    AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName,
-                                                                                MethodBase.GetCurrentMethod().Name,
-                                                                                AppEventType.Exception, ex.Message, ex.StackTrace));
-                }
-                throw ex;
-            }
-            if (EnableAppLogger && null != AppLogger)
-            {
-                AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName,
-                                                                            MethodBase.GetCurrentMethod().Name,
-                                                                            AppEventType.Exit, string.Empty, string.Empty));
-            }
-        }
-        /// <summary>
         /// Event Handler for the BT Disconnect event
         /// </summary>
         /// <param name="sender">Source of the event</param>
@@ -217,12 +128,12 @@ namespace Ixdalin.GLM100C.CommunicationHandler
             }
             
             // A fresh delegate can remove the earlier subscription because delegates compare equal
-            // when they share a target and a method. All four subscriptions are dropped, so no
+            // when they share a target and a method. All five subscriptions are dropped, so no
             // more data reaches this bridge until StartBTComm runs again.
             m_MTProtocolObj.Receive80aCmd -= new EventHandler<EventArgs>(On80aCommandReceived);
             m_BTCommunicationObj.BTDataReceived -= new EventHandler<BTDataEventArgs>(OnBluetoothDataReceived);
             m_MTProtocolObj.ParsedBluetoothDataReceived -= new EventHandler<ParsedBTDataEventArgs>(OnMeasureDataReceived);
-           
+            m_MTProtocolObj.ParsedSavedDataReceived -= new EventHandler<ParsedBTDataExchangeEventArgs>(OnSavedDataReceived);
             m_BTCommunicationObj.BTDisconnect -= new EventHandler<EventArgs>(OnBTDisconnect);
 
             // The UI is told about the disconnect only after the handlers are detached. The event
@@ -352,117 +263,6 @@ namespace Ixdalin.GLM100C.CommunicationHandler
             }
         }
         /// <summary>
-        /// Interface implementation for BluetoothDiscovery
-        /// </summary>
-        public void DiscoverBTDevices()
-        {
-            if (EnableAppLogger && null != AppLogger)
-            {
-                AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName,
-                                                                           MethodBase.GetCurrentMethod().Name,
-                                                                           AppEventType.Entry, string.Empty, string.Empty));
-            }
-            try
-            {
-                
-                // The old dictionary is emptied before discovery. Because AvlDeviceList refers to
-                // the same object, a throwing DiscoverDevices leaves both holding an empty list.
-                Devices.Clear();
-                // Devices is replaced by the dictionary the transport returns rather than filled
-                // in place.
-                Devices = m_BTCommunicationObj.DiscoverDevices(false);
-                // Publishes the new result for StartBTComm's name lookup; later discoveries
-                // replace it again.
-                AvlDeviceList = Devices;
-
-
-
-            }
-            catch
-            {
-                throw;
-            }
-            if (EnableAppLogger && null != AppLogger)
-            {
-                AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName,
-                                                                           MethodBase.GetCurrentMethod().Name,
-                                                                           AppEventType.Exit, string.Empty, string.Empty));
-            }
-        }
-
-        /// <summary>
-        /// Interface implementation for StartCommunication
-        /// </summary>
-        public void StartCommunication(string btDeviceName)
-        {
-            if (EnableAppLogger && null != AppLogger)
-            {
-                AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName,
-                                                                           MethodBase.GetCurrentMethod().Name,
-                                                                           AppEventType.Entry, string.Empty, string.Empty));
-            }
-            try
-            {
-                // The UI is notified before any connection attempt, so it fires even when the
-                // connection later fails.
-                if (null != Instance.OnConnectClick)
-                {
-                    Instance.OnConnectClick(this, new EventArgs());
-                }
-                // Exceptions from here were already logged inside StartBTComm and are logged a
-                // second time by the catches below before being rethrown.
-                StartBTComm(btDeviceName);
-            }
-            catch (SocketException ex)
-            {
-                if (EnableAppLogger && null != AppLogger)
-                {
-                    AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName,
-                                                                                MethodBase.GetCurrentMethod().Name,
-                                                                                AppEventType.Exception, ex.Message, ex.StackTrace));
-                }
-                throw ex;
-            }
-            catch (FormatException ex)
-            {
-                if (EnableAppLogger && null != AppLogger)
-                {
-                    AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName,
-                                                                                MethodBase.GetCurrentMethod().Name,
-                                                                                AppEventType.Exception, ex.Message, ex.StackTrace));
-                }
-                throw ex;
-            }
-            catch (PlatformNotSupportedException ex)
-            {
-                if (EnableAppLogger && null != AppLogger)
-                {
-                    AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName,
-                                                                                MethodBase.GetCurrentMethod().Name,
-                                                                                AppEventType.Exception, ex.Message, ex.StackTrace));
-                }
-                throw ex;
-            }
-            catch (Exception ex)
-            {
-                if (EnableAppLogger && null != AppLogger)
-                {
-                    AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName,
-                                                                                MethodBase.GetCurrentMethod().Name,
-                                                                                AppEventType.Exception, ex.Message, ex.StackTrace));
-                }
-                throw ex;
-            }
-            
-            
-            if (EnableAppLogger && null != AppLogger)
-            {
-                AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName,
-                                                                           MethodBase.GetCurrentMethod().Name,
-                                                                           AppEventType.Exit, string.Empty, string.Empty));
-            }
-        }
-        /// <summary>
         /// Interface for Device Communication status
         /// </summary>
         /// <returns>Device status</returns>
@@ -500,7 +300,7 @@ namespace Ixdalin.GLM100C.CommunicationHandler
                 m_MTProtocolObj.Receive80aCmd -= new EventHandler<EventArgs>(On80aCommandReceived);
                 m_BTCommunicationObj.BTDataReceived -= new EventHandler<BTDataEventArgs>(OnBluetoothDataReceived);
                 m_MTProtocolObj.ParsedBluetoothDataReceived -= new EventHandler<ParsedBTDataEventArgs>(OnMeasureDataReceived);
-
+                m_MTProtocolObj.ParsedSavedDataReceived -= new EventHandler<ParsedBTDataExchangeEventArgs>(OnSavedDataReceived);
                 m_BTCommunicationObj.BTDisconnect -= new EventHandler<EventArgs>(OnBTDisconnect);
                 if (EnableAppLogger && null != AppLogger)
                 {
