@@ -53,6 +53,15 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
         Inch = 8,
         InchFraction = 9,
         TaiFeet = 10,
+        METERS = Meter, MetricUnitM = Meter, METRICTYPE_METER = Meter,
+        CENTIMETERS = Centimeter, MetricUnitCM = Centimeter, METRICTYPE_CENTIMETER = Centimeter,
+        MILLIMETERS = Millimeter, MetricUnitMM = Millimeter, METRICTYPE_MM = Millimeter,
+        YARDS = Yard, METRICTYPE_YARD = Yard,
+        FEETS = Feet, MetricUnitFt = Feet, METRICTYPE_FT = Feet,
+        FEET_INCH = FeetInchFraction, METRICTYPE_FT_FRACTIONAL = FeetInchFraction,
+        INCHES = Inch, MetricUnitInch = Inch, METRICTYPE_INCH = Inch,
+        FEETINCH_FRACTION = InchFraction, METRICTYPE_FRACTIONAL_INCH = InchFraction,
+        TAIFEET = TaiFeet, MetricUnitTaifoot = TaiFeet, METRICTYPE_TAIWAN_FT = TaiFeet,
     }
 
     public enum AngleUnitType : int
@@ -61,6 +70,10 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
         Percentage = 17,
         MillimeterMeter = 18,
         InchFeet = 19,
+        DEGREE = Degree, AngleUnitDeg = Degree, AngleUnit_Degree = Degree, ANGLETYPE_DEGREE = Degree,
+        PERCENT = Percentage, AngleUnit_Percent = Percentage, PercentOrMillimetersPerMeter = Percentage, ANGLETYPE_GON = Percentage,
+        AngleUnit_mmoM = MillimeterMeter, ANGLETYPE_MMPERMTR = MillimeterMeter,
+        AngleUnit_InchFeet = InchFeet, ANGLETYPE_INCH_PER_FOOT = InchFeet,
     }
 
     public enum MeasurementUnitType
@@ -77,6 +90,12 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
         WallArea,
         Setup,
         Levelling,
+        NULL = 0,
+        DISTANCE = SingleDistance, AREA = Area, VOLUME = Volume, CUBOID = Volume, ANGLE = Angle, TILT = Levelling,
+        HEIGHTINDIRECT = IndirectHeight, MEASUREMENTTYPE_AREA = Area, MEASUREMENTTYPE_LENGTH_AREA = WallArea,
+        MEASUREMENTTYPE_LENGTH_VOLUME = Volume,
+        // Kinds of other meters; no byte the protocol reads gives them.
+        DISTANCEADDTION = 0x100, DISTANCESUBTRACTION, OFFSET, AREATAI, SLOPE, PYTHAGORASAREA, INCH_16TH, FEET_INCH_SIXTH,
     }
 
     public enum DeviceConfigType

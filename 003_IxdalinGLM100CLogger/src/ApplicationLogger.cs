@@ -24,6 +24,11 @@ namespace Ixdalin.GLM100C.Logger
             /// <summary>
             /// Ctor
             /// </summary>
+            public ApplicationEvent(string strModuleName, string strFunctionName, AppEventType appEvent)
+                : this(strModuleName, strFunctionName, appEvent, string.Empty, string.Empty)
+            {
+            }
+
             public ApplicationEvent(string strModuleName, string strFunctionName, AppEventType appEvent, string strMessage, string strDetails)
             {
                 this.ModuleName = strModuleName;

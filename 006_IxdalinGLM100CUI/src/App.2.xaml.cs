@@ -11,10 +11,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using Ixdalin.GLM100C.CommunicationHandler;
-using ToggleCorrectionState = Ixdalin.GLM100C.UI.CustomProperties.ToggleCorrectionState;
-using Const = Ixdalin.GLM100C.UI.CustomProperties.Constants;
 using System.Windows.Media.Animation;
-using Animatable = Ixdalin.GLM100C.UI.CustomProperties.Animatable;
 using Ixdalin.GLM100C.Logger;
 
 using System.Xml;
@@ -104,7 +101,6 @@ namespace Ixdalin.GLM100C.UI
 
         #endregion
         public static bool EnableCommLogger = false;
-        public static bool EnableAppLogger = false;
         /// <summary>
         /// Becomes true once the mode token is seen; after that, standalone -url arguments are no
         /// longer taken.

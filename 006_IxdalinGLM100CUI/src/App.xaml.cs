@@ -23,10 +23,6 @@ namespace Ixdalin.GLM100C.UI
     public partial class App : Application
     {
         /// <summary>
-        /// member variable for logfile and application logger instance
-        /// </summary>
-        public static ApplicationLogger appLogger = null;
-        /// <summary>
         /// Read once, when the class is first used, so a later change to the setting takes effect
         /// only after a restart; appLogger stays null while this is false, which is why every
         /// caller checks it first.
@@ -44,8 +40,7 @@ namespace Ixdalin.GLM100C.UI
             //enable App logger if required
             if (EnableAppLogger)
             {
-                appLogger = new ApplicationLogger();
-                appLogger.CreateAppLogNode();
+                appLogger = ApplicationLogger.GetInstance(AppLoggerPath);
                 // Records a START event tagged with this class's full name and this method's name;
                 // the two empty strings fill the places that error handlers use for the message
                 // and stack trace.

@@ -1,5 +1,6 @@
 using Microsoft.Office.Interop.Excel;
-using Microsoft.Windows.Controls;
+using Range = Microsoft.Office.Interop.Excel.Range;
+using System.Windows.Controls;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -9,7 +10,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using Ixdalin.GLM100C.Logger;
-using Ixdalin.GLM100C.Logger.ApplicationLogger;
+using static Ixdalin.GLM100C.Logger.ApplicationLogger;
 
 namespace Ixdalin.GLM100C.UI
 {

@@ -5,7 +5,8 @@ namespace Ixdalin.GLM100C.UI
         None,
         Web,
         LocalDir,
-        LocalFirmware
+        LocalFirmware,
+        FireWallFile
     }
 
     internal struct MeasurementValue

@@ -147,8 +147,8 @@ namespace Ixdalin.GLM100C.UI
         // Method that need to be implemented for the IComparer interface.
         public int Compare(object x, object y)
         {
-            Ixdalin.GLM100C.DataContainer.MeasurementData mdata1 = x as Ixdalin.GLM100C.DataContainer.MeasurementData;
-            Ixdalin.GLM100C.DataContainer.MeasurementData mdata2 = y as Ixdalin.GLM100C.DataContainer.MeasurementData;
+            Ixdalin.GLM100C.UI.MeasurementData mdata1 = x as Ixdalin.GLM100C.UI.MeasurementData;
+            Ixdalin.GLM100C.UI.MeasurementData mdata2 = y as Ixdalin.GLM100C.UI.MeasurementData;
 
             if (SortDirection == System.ComponentModel.ListSortDirection.Ascending)
             return ((mdata1.ColFloatMeasurementData.CompareTo(mdata2.ColFloatMeasurementData)));

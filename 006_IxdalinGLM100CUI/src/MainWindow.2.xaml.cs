@@ -2,14 +2,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Windows.Controls.Custom;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Management;
 
-using Microsoft.Windows.Controls;
+using System.Windows.Controls;
 
-using Ixdalin.Properties;
+using Ixdalin.GLM100C.UI.Properties;
 using Ixdalin.GLM100C.CommunicationHandler;
 using Ixdalin.GLM100C.MTProtocolHandler;
 

@@ -11,7 +11,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using SA = Ixdalin.GLM100C.CustomWindow;
 using Ixdalin.GLM100C.CommunicationHandler;
-using MTCommunication = Ixdalin.GLM100C.MTProtocolHandler.MTProtocolHandler;
 using System.Windows.Controls;
 
 namespace Ixdalin.GLM100C.UI
@@ -52,7 +51,7 @@ namespace Ixdalin.GLM100C.UI
                     else
                     {
                         List<string> headers = new List<string>();
-                        foreach (Microsoft.Windows.Controls.DataGridColumn col in Dtgrid.Columns)
+                        foreach (System.Windows.Controls.DataGridColumn col in Dtgrid.Columns)
                         {
                             if (col.Visibility == Visibility.Visible)
                             {
@@ -108,7 +107,7 @@ namespace Ixdalin.GLM100C.UI
                 }
                 UpdateActionStatus(string.Empty, false);
                 Dtgrid.SelectAllCells();
-                Dtgrid.ClipboardCopyMode = Microsoft.Windows.Controls.DataGridClipboardCopyMode.IncludeHeader;
+                Dtgrid.ClipboardCopyMode = System.Windows.Controls.DataGridClipboardCopyMode.IncludeHeader;
                 System.Windows.Input.ApplicationCommands.Copy.Execute(null, Dtgrid);
                 UpdateActionStatus(ACTION_COPY_SUCCESS, false);
             }
@@ -152,7 +151,7 @@ namespace Ixdalin.GLM100C.UI
                     if (m_FileName.EndsWith("txt"))
                     {
                         StringBuilder Headers = new StringBuilder();
-                        foreach (Microsoft.Windows.Controls.DataGridColumn col in Dtgrid.Columns)
+                        foreach (System.Windows.Controls.DataGridColumn col in Dtgrid.Columns)
                         {
                             if (col.Visibility == Visibility.Visible)
                             {
@@ -183,7 +182,7 @@ namespace Ixdalin.GLM100C.UI
                     {
                         List<string> headers = new List<string>();
 
-                        foreach (Microsoft.Windows.Controls.DataGridColumn col in Dtgrid.Columns)
+                        foreach (System.Windows.Controls.DataGridColumn col in Dtgrid.Columns)
                         {
                             if (col.Visibility == Visibility.Visible)
                             {

@@ -10,7 +10,6 @@ namespace Ixdalin.GLM100C.UI
     using System.Threading;
     using System.Windows;
     using System.Windows.Controls;
-    using System.Windows.Controls.Custom;
     using System.Windows.Input;
     using Ixdalin.GLM100C.BTCommunicationHandler;
     using Ixdalin.GLM100C.CommunicationHandler;
@@ -435,7 +434,7 @@ namespace Ixdalin.GLM100C.UI
 
                 if (AvailableDevices.Count < 1)
                 {
-                    if (BluetoothRadio.PrimaryRadio != null) 
+                    if (BluetoothRadio.Default != null) 
                     {
                       OnDeviceSearchClick(null, null);
                     }

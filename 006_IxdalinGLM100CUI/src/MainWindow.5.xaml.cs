@@ -12,10 +12,10 @@ using System.Windows.Media.Imaging;
 using Ixdalin.GLM100C.CommunicationHandler;
 using Ixdalin.GLM100C.Logger;
 using Ixdalin.GLM100C.MTProtocolHandler;
-using CustomWindow;
+using Ixdalin.GLM100C.CustomWindow;
+using DownloadProgressEventArgs = Ixdalin.GLM100C.CommunicationHandler.DownloadProgressEventArgs;
 using InTheHand.Net;
 using InTheHand.Net.Sockets;
-using InTheHand.Net.Bluetooth.Factory;
 using InTheHand.Net.Bluetooth;
 using System.Windows.Interop;
 using System.Security.Cryptography;
@@ -24,7 +24,7 @@ using System.Windows.Threading;
 using System.Windows.Media.Animation;
 using Microsoft.Win32;
 using Microsoft.Windows;
-using Microsoft.Windows.Controls;
+using System.Windows.Controls;
 
 namespace Ixdalin.GLM100C.UI
 {

@@ -2,11 +2,11 @@ using Ixdalin.GLM100C.BTCommunicationHandler;
 using Ixdalin.GLM100C.CommunicationHandler;
 using Ixdalin.GLM100C.Logger;
 using Ixdalin.GLM100C.MTProtocolHandler;
-using Ixdalin.Properties;
+using Ixdalin.GLM100C.UI.Properties;
 using InTheHand.Net.Bluetooth;
 using Microsoft.Win32;
 using Microsoft.Win32.SafeHandles;
-using Microsoft.Windows.Controls;
+using System.Windows.Controls;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -161,7 +161,7 @@ namespace Ixdalin.GLM100C.UI
                         }
                         else
                         {
-                            liveData = GetAngleData(m_AngleUnit, e.MeasurementData.Result);
+                            liveData = GetAngleData(m_AngleUnit, e.MeasurementData.Result).ToString();
                             if (m_AngleUnit == AngleUnitType.PERCENT)
                             {
                                 int intresult = (int)Math.Round(Convert.ToDouble(liveData));
@@ -171,7 +171,7 @@ namespace Ixdalin.GLM100C.UI
                                 }
                                 else
                                 {
-                                    liveData = GetAngleData(AngleUnitType.DEGREE, e.MeasurementData.Result);
+                                    liveData = GetAngleData(AngleUnitType.DEGREE, e.MeasurementData.Result).ToString();
                                     intresult = (int)Math.Round(Convert.ToDouble(liveData));
                                     m_IsPercent = true;
                                 }
@@ -448,7 +448,7 @@ namespace Ixdalin.GLM100C.UI
                         AppEventType.Exit, string.Empty, string.Empty));
             }
         }
-        private void OnDataGridTextDateColumnCopyingCellClipboardContent(object sender, Microsoft.Windows.Controls.DataGridCellClipboardEventArgs e)
+        private void OnDataGridTextDateColumnCopyingCellClipboardContent(object sender, System.Windows.Controls.DataGridCellClipboardEventArgs e)
         {
             if (App.EnableAppLogger)
             {

@@ -26,7 +26,7 @@ namespace Ixdalin.GLM100C.UI
         /// <param name="input"></param>
         /// <param name="accuracy"></param>
         /// <returns>string</returns>
-        private string RoundToMixedFraction(double input, int accuracy, bool isOnlyInch)
+        private string RoundToMixedFraction(double input, int accuracy, bool isOnlyInch = true)
         {
             if (App.EnableAppLogger)
             {

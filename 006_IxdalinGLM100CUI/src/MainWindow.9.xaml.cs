@@ -21,13 +21,13 @@ using Forms = System.Windows.Forms;
 using Microsoft.Win32;
 using System.Management;
 using System.ComponentModel;
-using Microsoft.Windows.Controls;
+using System.Windows.Controls;
 using Ixdalin.GLM100C.CommunicationHandler;
 using System.Windows.Threading;
 using Ixdalin.GLM100C.MTProtocolHandler;
 using BTConnector = Ixdalin.GLM100C.BTCommunicationHandler.BTConnector;
 using System.Linq;
-using Ixdalin.Properties;
+using Ixdalin.GLM100C.UI.Properties;
 using Ixdalin.GLM100C.Logger;
 using System.Reflection;
 using System.Globalization;
@@ -82,8 +82,8 @@ namespace Ixdalin.GLM100C.UI
                         if (fractionValue != 0)
                         {
                             // Rounds to 32nds via RoundToMixedFraction; here the two-argument form
-                            // is used, unlike the FEET_INCH branch, which passes false as a third
-                            // argument.
+                            // (inches only) is used, unlike the FEET_INCH branch, which passes false
+                            // as a third argument.
                             inchFraction = RoundToMixedFraction(Convert.ToDouble(data), 32);
                             measurementValue.StringMeasurementValue = inchFraction.ToString();
                         }
@@ -579,11 +579,11 @@ namespace Ixdalin.GLM100C.UI
             int consideredCellCount = noOfCells - (headerRowsCount * Dtgrid.Items.Count);
             if (Dtgrid.SelectedCells.Count == noOfCells || Dtgrid.SelectedCells.Count == consideredCellCount)
             {
-                Dtgrid.ClipboardCopyMode = Microsoft.Windows.Controls.DataGridClipboardCopyMode.IncludeHeader;
+                Dtgrid.ClipboardCopyMode = System.Windows.Controls.DataGridClipboardCopyMode.IncludeHeader;
             }
             else
             {
-                Dtgrid.ClipboardCopyMode = Microsoft.Windows.Controls.DataGridClipboardCopyMode.ExcludeHeader;
+                Dtgrid.ClipboardCopyMode = System.Windows.Controls.DataGridClipboardCopyMode.ExcludeHeader;
             }
             if (App.EnableAppLogger)
                 App.appLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName, MethodBase.GetCurrentMethod().Name,

@@ -1,3 +1,4 @@
+using Ixdalin.GLM100C.CustomWindow;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -159,7 +160,6 @@ namespace Ixdalin.GLM100C.UI
         private MeasurementData m_TempMeasurementData = null;
         private bool m_IsDataSaved = false;
         public static ManagementEventWatcher m_Watcher;
-        public static ManagementEventWatcher m_InsertionWatcher;
         private bool m_IsPercent = false;
         private bool m_IsAppClosing = false;
         private int m_PartNumber = 0;

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Text;
 using System.Windows;
 using System.Windows.Shell;
-using Ixdalin.Properties;
+using Ixdalin.GLM100C.UI.Properties;
 
 namespace Ixdalin.GLM100C.UI
 {

@@ -9,7 +9,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows;
 using Ixdalin.GLM100C.Logger;
-using Ixdalin.GLM100C.Logger.ApplicationLogger;
+using static Ixdalin.GLM100C.Logger.ApplicationLogger;
 
 namespace Ixdalin.GLM100C.UI
 {
