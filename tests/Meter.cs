@@ -9,18 +9,26 @@ namespace Ixdalin.GLM100C.Tests
     {
         public static readonly string Port = Path.Combine(Path.GetTempPath(), "glm100c-meter-port");
 
+        /// <summary>The repository's stubs/ folder, found upward from the test binaries.</summary>
+        public static readonly string Stubs = FindStubs();
+
         private readonly Process process;
 
         public Meter(params string[] args)
         {
-            string root = AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(root, "stubs")))
-                root = Path.GetDirectoryName(root);
             var start = new ProcessStartInfo("python3") { RedirectStandardOutput = true, UseShellExecute = false };
-            start.ArgumentList.Add(Path.Combine(root, "stubs", "meter", "meter.py"));
+            start.ArgumentList.Add(Path.Combine(Stubs, "meter", "meter.py"));
             foreach (string arg in args) start.ArgumentList.Add(arg);
             process = Process.Start(start);
             LinkPort(process.StandardOutput.ReadLine());
+        }
+
+        private static string FindStubs()
+        {
+            string root = AppContext.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(root, "stubs")))
+                root = Path.GetDirectoryName(root);
+            return Path.Combine(root, "stubs");
         }
 
         /// <summary>The bridge keeps its first port name, as a replugged meter keeps its COM port.</summary>

@@ -19,10 +19,7 @@ namespace Ixdalin.GLM100C.Tests
 
         public UpdateTests()
         {
-            string root = AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(root, "stubs")))
-                root = Path.GetDirectoryName(root);
-            var start = new ProcessStartInfo("python3", "-u -m http.server 0 --bind 127.0.0.1 --directory " + Path.Combine(root, "stubs", "update-server"))
+            var start = new ProcessStartInfo("python3", "-u -m http.server 0 --bind 127.0.0.1 --directory " + Path.Combine(Meter.Stubs, "update-server"))
             { RedirectStandardOutput = true, UseShellExecute = false };
             server = Process.Start(start);
             string port = Regex.Match(server.StandardOutput.ReadLine(), @"port (\d+)").Groups[1].Value;

@@ -100,7 +100,7 @@ namespace Ixdalin.GLM100C.Stubs
             if (command == 0x50 || (command == 0x55 && Stream[3] == 0x01))
             {
                 masterCommand = command;
-                outgoing.Add(Reading(0f, 0xC0, command));
+                outgoing.Add(Reading(0f, command));
             }
             else if (command == 0x53)
             {
@@ -128,7 +128,7 @@ namespace Ixdalin.GLM100C.Stubs
         /// <summary>The user measures on the meter: the reading is pushed to the host.</summary>
         public void TakeMeasurement(float distance)
         {
-            outgoing.Add(Reading(distance, 0xC0, 0x55));
+            outgoing.Add(Reading(distance, 0x55));
         }
 
         /// <summary>The link is lost (meter switched off or out of range).</summary>
@@ -146,7 +146,7 @@ namespace Ixdalin.GLM100C.Stubs
 
         public bool DeviceConnStatus() => connected;
 
-        private byte[] Reading(float distance, byte mode, byte command)
+        private byte[] Reading(float distance, byte command)
         {
             byte[] body;
             if (masterCommand == 0x55)
@@ -163,13 +163,14 @@ namespace Ixdalin.GLM100C.Stubs
                 body[0] = 1;
                 BitConverter.GetBytes(distance).CopyTo(body, 16);
             }
-            var frame = new List<byte> { mode, command, (byte)body.Length };
+            var frame = new List<byte> { 0xC0, command, (byte)body.Length };
             frame.AddRange(body);
             frame.Add(Crc8(frame));
             return frame.ToArray();
         }
 
-        private static byte[] Frame(byte status, byte[] payload = null)
+        /// <summary>A reply frame: status, length, payload, CRC8.</summary>
+        public static byte[] Frame(byte status, byte[] payload = null)
         {
             var frame = new List<byte> { status, (byte)(payload?.Length ?? 0) };
             if (payload != null) frame.AddRange(payload);
@@ -177,7 +178,8 @@ namespace Ixdalin.GLM100C.Stubs
             return frame.ToArray();
         }
 
-        private static byte Crc8(IEnumerable<byte> bytes)
+        /// <summary>The protocol's CRC8: polynomial 0xA6, start value 0xAA, most significant bit first.</summary>
+        public static byte Crc8(IEnumerable<byte> bytes)
         {
             int crc = 0xAA;
             foreach (byte b in bytes)
