@@ -94,7 +94,9 @@ class Meter:
                 self.firmware = bytearray()
             self.firmware += data[2:2 + data[1]]
             if kind == 3:
+                # The bridge closes the port once the last block is sent; the meter goes on to flash it.
                 print("firmware %d bytes" % len(self.firmware), flush=True)
+                return b""
             return reply(STATUS_OK, bytes([block << 4]))
         return reply(STATUS_UNKNOWN_COMMAND)
 

@@ -1309,7 +1309,8 @@ namespace Ixdalin.GLM100C.CommunicationHandler
 
             try
             {
-                if (DownloadProgressEvent != null)
+                // 100 is reported by OnDownloadFileCompleted, once the file is written and closed.
+                if (DownloadProgressEvent != null && e.ProgressPercentage < 100)
                 {
                     DownloadProgressEvent(this, new DownloadProgressEventArgs(e.ProgressPercentage));
                 }
