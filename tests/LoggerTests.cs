@@ -19,6 +19,8 @@ namespace Ixdalin.GLM100C.Tests
             comm.LogCommand(CommunicationOperations.Request, new byte[] { 1, 255 });
             comm.LogMessage("Port opened");
             comm.Dispose();
+            CommunicationLogger.GetInstance(commLog).LogMessage("Second session");
+            CommunicationLogger.GetInstance(commLog).Dispose();
 
             string[] appLines = File.ReadAllLines(appLog);
             Assert.Equal("Date Time,Module Name,Function Name,Event Type,Message,Details", appLines[0]);
@@ -27,6 +29,7 @@ namespace Ixdalin.GLM100C.Tests
             Assert.StartsWith("Request, Length: 2 Date/Time: ", commLines[0]);
             Assert.Equal("1 255 ", commLines[1]);
             Assert.StartsWith("Port opened, ", commLines[3]);
+            Assert.StartsWith("Second session, ", commLines[5]);
         }
     }
 }

@@ -1,8 +1,9 @@
 /*
  * Appends device requests, responses and free-text messages to a log file through one shared
  * instance. GetInstance opens that file in append mode on its first call and ignores the path on
- * later calls. Each LogCommand entry is a header line with the direction, byte count and local
- * time, then a line of raw bytes, then a blank separator line.
+ * later calls until Dispose closes the file; the next call then opens a new instance. Each
+ * LogCommand entry is a header line with the direction, byte count and local time, then a line of
+ * raw bytes, then a blank separator line.
  */
 using System.IO;
 
@@ -78,6 +79,7 @@ namespace Ixdalin.GLM100C.Logger
                 writer.Dispose();
             }
             writer = null;
+            m_oCommLogger = null;
         }
     }
 }

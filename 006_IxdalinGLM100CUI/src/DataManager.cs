@@ -298,7 +298,8 @@ namespace Ixdalin.GLM100C.UI
 
             try
             {
-                Marshal.ReleaseComObject(obj);
+                if (Marshal.IsComObject(obj))
+                    Marshal.ReleaseComObject(obj);
                 obj = null;
             }
             catch (Exception ex)

@@ -96,13 +96,13 @@ namespace Ixdalin.GLM100C.UI
                         m_TempMeasurementData.ColDate = DateTime.Now;
                         m_TempMeasurementData.ColTime = DateTime.Now;
 
-                        // For most units the display helper returns number and unit separated by a
+                        // For most units the display helper converts the meter's own value and returns number and unit separated by a
                         // space, split here into the two grid columns; the feet-inch and
                         // sixteenth-inch formats keep the converted columns and are typed joined
                         // with no space.
                         if (e.MeasurementData.MeasurementType != MeasurementUnitType.FEET_INCH_SIXTH && e.MeasurementData.MeasurementType != MeasurementUnitType.INCH_16TH)
                         {
-                            value = MeasurementDispSett(m_TempMeasurementData.ColFloatMeasurementData, e.MeasurementData.MeasurementType);
+                            value = MeasurementDispSett(e.MeasurementData.FloatMeasurement, e.MeasurementData.MeasurementType);
                             var useVal = value.Split(' ');
                             m_TempMeasurementData.ColMeasurementData = useVal[0];
                             m_TempMeasurementData.ColMeasurementUnitType = useVal[1];

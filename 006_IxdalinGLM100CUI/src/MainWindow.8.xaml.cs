@@ -175,13 +175,13 @@ namespace Ixdalin.GLM100C.UI
             switch (metric)
             {
                 case MetricUnitType.METRICTYPE_METER:
-                    conversionFactor = CONVERSIONFACTOR_MILLIMETER;
+                    conversionFactor = CONVERSIONFACTOR_METER;
                     break;
                 case MetricUnitType.METRICTYPE_CENTIMETER:
                     conversionFactor = CONVERSIONFACTOR_CENTIMETER;
                     break;
                 case MetricUnitType.METRICTYPE_MM:
-                    conversionFactor = 1;
+                    conversionFactor = CONVERSIONFACTOR_MILLIMETER;
                     break;
                 case MetricUnitType.METRICTYPE_INCH:
                 case MetricUnitType.METRICTYPE_FRACTIONAL_INCH:

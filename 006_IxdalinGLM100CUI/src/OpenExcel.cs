@@ -218,7 +218,7 @@ namespace Ixdalin.GLM100C.UI
 
             try
             {
-                if (obj != null)
+                if (obj != null && Marshal.IsComObject(obj))
                     Marshal.ReleaseComObject(obj);
                 obj = null;
             }

@@ -1,8 +1,10 @@
 /*
  * Shows the progress of a firmware update: download, upload and flash, each with a label and a bar.
- * OK raises OnDoneEvent and the exit button OnExitEvent.
+ * OK raises OnDoneEvent and the exit button OnExitEvent. It starts hidden, and the main window
+ * hides it again, so the title bar's close is refused: the window is shown again later.
  */
 using System;
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Threading;
 
@@ -47,6 +49,11 @@ namespace Ixdalin.GLM100C.CustomWindow
             {
                 OnDoneEvent(this, EventArgs.Empty);
             }
+        }
+
+        private void OnProgressWindowClosing(object sender, CancelEventArgs e)
+        {
+            e.Cancel = true;
         }
 
         private void OnExitClick(object sender, RoutedEventArgs e)

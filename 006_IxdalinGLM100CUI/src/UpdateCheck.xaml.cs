@@ -18,6 +18,10 @@ namespace Ixdalin.GLM100C.UI
 
         private string TEMPDOWNLOADBUNDLEPATH = Path.GetTempPath() + @"\GLM100C\";
 
+        private string UPTODATETXT;
+
+        private string ERRORTXT;
+
         /// <summary>
         /// Reports the outcome of the check to the main window.
         /// </summary>
@@ -29,6 +33,8 @@ namespace Ixdalin.GLM100C.UI
             txtStatus.Text = App.ResourceManager.GetString("CheckUpdateText");
             btnUpdate.Content = App.ResourceManager.GetString("UpdateText");
             btnCancel.Content = App.ResourceManager.GetString("CancelText");
+            UPTODATETXT = App.ResourceManager.GetString("UpToDateText");
+            ERRORTXT = App.ResourceManager.GetString("ErrorText");
         }
 
         /// <summary>
@@ -42,7 +48,8 @@ namespace Ixdalin.GLM100C.UI
         public string SelectedFileName { get; set; }
 
         /// <summary>
-        /// Looks for the newest update for the connected device; runs on a background thread.
+        /// Looks for the newest update for the connected device; runs on a background thread, so the
+        /// status texts are read on the UI thread, in its language, when the window is made.
         /// </summary>
         public void CheckFirmwareVersion()
         {
@@ -52,11 +59,11 @@ namespace Ixdalin.GLM100C.UI
             {
                 string list = CommunicationBridge.Instance.DownloadString(UPDATEFILE).Replace(Environment.NewLine, "");
                 latest = CommunicationBridge.Instance.ParseLatestUpdateFile(list);
-                status = latest.DisplayName == LATEST ? App.ResourceManager.GetString("UpToDateText") : latest.DisplayName;
+                status = latest.DisplayName == LATEST ? UPTODATETXT : latest.DisplayName;
             }
             catch (Exception ex)
             {
-                status = App.ResourceManager.GetString("ErrorText") + ": " + ex.Message;
+                status = ERRORTXT + ": " + ex.Message;
                 latest = null;
             }
             Dispatcher.Invoke(new Action(() =>

@@ -35,7 +35,7 @@ class Meter:
         self.info = args.info
         self.protocol = [int(x) for x in args.protocol.split(".")]
         self.angle_unit, self.metric_unit = 16, args.metric  # degree, metre
-        self.rx_size = self.tx_size = 236  # room for 7 measurements in one list reply
+        self.rx_size = self.tx_size = 38  # room for one measurement in a list reply, as the meter has
         self.clock = 100000
         # (type, distance, angle, time on the device clock); list index = position + 1
         self.measurements = [(1, 1.25 * (i + 1), 0.0, self.clock - 60 * (10 - i)) for i in range(args.count)]
