@@ -96,8 +96,8 @@ namespace Ixdalin.GLM100C.UI
                         m_TempMeasurementData.ColDate = DateTime.Now;
                         m_TempMeasurementData.ColTime = DateTime.Now;
 
-                        // For most units the display helper converts the meter's own value and returns number and unit separated by a
-                        // space, split here into the two grid columns; the feet-inch and
+                        // For most units the display helper converts the meter's own value and returns number
+                        // and unit separated by a space, split here into the two grid columns; the feet-inch and
                         // sixteenth-inch formats keep the converted columns and are typed joined
                         // with no space.
                         if (e.MeasurementData.MeasurementType != MeasurementUnitType.FEET_INCH_SIXTH && e.MeasurementData.MeasurementType != MeasurementUnitType.INCH_16TH)
