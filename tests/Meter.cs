@@ -31,7 +31,7 @@ namespace Ixdalin.GLM100C.Tests
             return Path.Combine(root, "stubs");
         }
 
-        /// <summary>The bridge keeps its first port name, as a replugged meter keeps its COM port.</summary>
+        /// <summary>Each meter, like a replugged meter on its COM port, answers at the same port name.</summary>
         public static void LinkPort(string device)
         {
             File.Delete(Port);

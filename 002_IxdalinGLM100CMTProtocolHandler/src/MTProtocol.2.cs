@@ -122,6 +122,7 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
                 }
             }
             IsCommand85 = true;
+            glmCamTimestamp = false;
             //calulate mode byte of command byte array
             byte modecbyte = 0x00;
             byte isack = 0x01;

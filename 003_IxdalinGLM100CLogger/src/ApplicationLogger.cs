@@ -4,7 +4,7 @@
  * a header row only if the file did not exist before; later calls return the same instance and
  * ignore their path. Both LogAppData overloads go through WriteEventdata, which puts the current
  * local time first and then the event's five fields in the header's column order. The writer stays
- * open until Dispose releases it.
+ * open until Dispose releases it; the next GetInstance then opens a new instance.
  */
 using System;
 using System.IO;
@@ -143,11 +143,21 @@ namespace Ixdalin.GLM100C.Logger
             // A null event is skipped and nothing is written.
             if (appEvent != null)
             {
-                // Fields are joined with commas and are not quoted. For example, module Main,
-                // function Load, Begin, message Start and empty details give the current time
-                // followed by Main,Load,Begin,Start, with the enum written by name.
-                writer.WriteLine(string.Format("{0},{1},{2},{3},{4},{5}", DateTime.Now.ToString(), appEvent.ModuleName, appEvent.FunctionName, appEvent.EventType.ToString(), appEvent.Message, appEvent.Details));
+                // Fields are joined with commas; a message or details text holding a comma, quote
+                // or line break is quoted. For example, module Main, function Load, Begin, message
+                // Start and empty details give the current time followed by Main,Load,Begin,Start,
+                // with the enum written by name.
+                writer.WriteLine(string.Format("{0},{1},{2},{3},{4},{5}", DateTime.Now.ToString(), appEvent.ModuleName, appEvent.FunctionName, appEvent.EventType.ToString(), QuoteField(appEvent.Message), QuoteField(appEvent.Details)));
             }
+        }
+
+        private static string QuoteField(string strField)
+        {
+            if (strField == null || strField.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) < 0)
+            {
+                return strField;
+            }
+            return "\"" + strField.Replace("\"", "\"\"") + "\"";
         }
 
         public void LogAppData(ApplicationEvent appEvent)
@@ -170,6 +180,7 @@ namespace Ixdalin.GLM100C.Logger
                 writer.Dispose();
             }
             writer = null;
+            m_oAppLogger = null;
         }
     }
 }

@@ -4,7 +4,7 @@
  * OpenSerialPort or SendData. OpenSerialPort reopens the port and attaches OnPortDataReceived.
  * That handler drains every byte waiting in the port into one array and raises SerialDataReceived
  * with it wrapped in SerialDataEventArgs. CloseSerialPort detaches the handler and, if the port is
- * open, closes and disposes it. When EnableAppLogger is true and AppLogger is set, the methods log
+ * open, closes and disposes it; InitializeComportSettings then builds a new port. When EnableAppLogger is true and AppLogger is set, the methods log
  * entry and, on their normal path, exit; open, close and send also log exceptions and then rethrow
  * them.
  */
@@ -93,7 +93,8 @@ namespace Ixdalin.GLM100C.SerialCommunicationHandler
         public SerialPort ComPortInstance
         {
             // Null until InitializeComportSettings has run. The field is never cleared, so after
-            // CloseSerialPort this still returns the closed and disposed object.
+            // CloseSerialPort this returns the closed and disposed object until the next
+            // InitializeComportSettings.
             get { return this.m_Comport; }
         }
 
@@ -122,10 +123,10 @@ namespace Ixdalin.GLM100C.SerialCommunicationHandler
                                                     MethodBase.GetCurrentMethod().Name, AppEventType.TraceEntry, string.Empty, string.Empty));
             }
 
-            // Settings are applied only when no port exists yet. A second call with other
-            // arguments leaves the first settings in place, and so does a call after
-            // CloseSerialPort, because m_Comport is never set back to null.
-            if (this.m_Comport == null)
+            // Settings are applied when no port is open. A second call while the port is open
+            // leaves the first settings in place; after CloseSerialPort a new port is built with
+            // the given settings.
+            if (this.m_Comport == null || this.m_Comport.IsOpen == false)
             {
                 this.m_Comport = new SerialPort();
                 this.m_Comport.PortName = comPortName;
@@ -223,8 +224,8 @@ namespace Ixdalin.GLM100C.SerialCommunicationHandler
                 //close the Serial port if it is open
                 if (this.m_Comport.IsOpen == true)
                 {
-                    // Close and then Dispose release the underlying port. Because m_Comport keeps
-                    // this object, InitializeComportSettings will not build a new one afterwards.
+                    // Close and then Dispose release the underlying port. m_Comport keeps this
+                    // object until InitializeComportSettings builds a new one.
                     this.m_Comport.Close();
                     this.m_Comport.Dispose();
                 }
@@ -315,15 +316,24 @@ namespace Ixdalin.GLM100C.SerialCommunicationHandler
             // BytesToRead is checked again after each read, so bytes that arrive during a read
             // join the same batch. For example, 5 bytes waiting gives a 5-byte read; if 3 more
             // have come in by then, a second pass reads 3 and readbuffer holds 8.
-            while (this.m_Comport.BytesToRead > 0)
+            // Read may return fewer bytes than asked for; only the bytes it returns are kept. A
+            // close from another thread during the loop ends the handler without raising the event.
+            try
             {
-                bytesToRead = this.m_Comport.BytesToRead;
-                buffer = new byte[bytesToRead];
+                while (this.m_Comport.BytesToRead > 0)
+                {
+                    bytesToRead = this.m_Comport.BytesToRead;
+                    buffer = new byte[bytesToRead];
 
-                //read from the serial port
-                this.m_Comport.Read(buffer, 0, bytesToRead);
+                    //read from the serial port
+                    int bytesRead = this.m_Comport.Read(buffer, 0, bytesToRead);
 
-                readbuffer.AddRange(buffer);
+                    readbuffer.AddRange(new ArraySegment<byte>(buffer, 0, bytesRead));
+                }
+            }
+            catch (Exception) when (this.m_Comport.IsOpen == false)
+            {
+                return;
             }
 
             // If nothing was waiting when the handler ran, this array is empty and the event below
