@@ -96,6 +96,20 @@ namespace Ixdalin.GLM100C.Tests
         }
 
         [Fact]
+        public void LinkDroppedDuringTheSavedDownloadEndsIt()
+        {
+            Connect("GLM50C 4711", 1.5f, 2.5f, 3.5f);
+            int saved = 0;
+            EventHandler<BTSavedMeasurementDataEventArgs> handler = (s, e) => { if (Interlocked.Increment(ref saved) == 1) meter.DropLink(); };
+            bridge.SavedMeasurementDataReceived += handler;
+            bridge.StartCommunication("GLM50C 4711", true, true);
+            // The next request fails on the download's thread, which must not bring the program down.
+            Thread.Sleep(1500);
+            bridge.SavedMeasurementDataReceived -= handler;
+            Assert.Equal(1, saved);
+        }
+
+        [Fact]
         public void DisconnectEndsTheLink()
         {
             Connect("GLM 100 C 0815");

@@ -73,6 +73,9 @@ namespace Ixdalin.GLM100C.Tests
         {
             bridge.TestURL = "http://127.0.0.1:9/";
             Assert.Throws<WebException>(() => bridge.DownloadString("updatefiles.json"));
+            // Started without -url=, the program asks its own update server, which is not reachable here.
+            var started = (CommunicationBridge)Activator.CreateInstance(typeof(CommunicationBridge), true);
+            Assert.Throws<WebException>(() => started.DownloadString("updatefiles.json"));
         }
 
         [Fact]

@@ -127,6 +127,7 @@ namespace Ixdalin.GLM100C.CommunicationHandler
                         if (!issendall && !isGLM120)                        
                             m_BTCommunicationObj.BTDataReceived += OnBluetoothDataReceived;
 
+                        m_BTCommunicationObj.BTDisconnect -= OnBTDisconnect;
                         m_BTCommunicationObj.BTDisconnect += OnBTDisconnect;
                         m_MTProtocolObj.ParsedBluetoothDataReceived += OnMeasureDataReceived;
                     }
@@ -279,7 +280,10 @@ namespace Ixdalin.GLM100C.CommunicationHandler
                 Console.WriteLine("Current thread is aborted:" + val);              
             }
             catch(Exception ex){
-                throw ex;
+                // A failed send, such as on a dropped link, ends the download on this worker
+                // thread; the disconnect itself reaches the UI through OnBTDisconnect.
+                if (EnableAppLogger && AppLogger != null)
+                    AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName, System.Reflection.MethodBase.GetCurrentMethod().Name, AppEventType.OnExceptionError, ex.Message, ex.StackTrace));
             }
         }
 
@@ -303,6 +307,7 @@ namespace Ixdalin.GLM100C.CommunicationHandler
                 AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName, System.Reflection.MethodBase.GetCurrentMethod().Name, AppEventType.OnMethodEntry, string.Empty, string.Empty));
             try
             {
+                m_BTCommunicationObj.bluetoothDevicesFound -= new EventHandler<BluetoothDeviceInformationEventArgs>(OnBluetoothDeviceFound);
                 m_BTCommunicationObj.bluetoothDevicesFound += new EventHandler<BluetoothDeviceInformationEventArgs>(OnBluetoothDeviceFound);
                 Devices.Clear();
                 if (!IsWindows10())
@@ -340,7 +345,7 @@ namespace Ixdalin.GLM100C.CommunicationHandler
         //To check if OS version is Windows10
         public bool IsWindows10()
         {
-            RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion");
+            using RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion");
             string productName = (string)key.GetValue("ProductName");
             object build = key.GetValue("CurrentBuildNumber");
             if (productName.StartsWith("Windows 10") && Convert.ToInt32(build) >= 15063)

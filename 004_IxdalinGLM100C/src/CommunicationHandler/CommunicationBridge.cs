@@ -1140,10 +1140,12 @@ namespace Ixdalin.GLM100C.CommunicationHandler
                 ManagementScope connectionScope = new ManagementScope();
                 connectionScope.Path = new ManagementPath(@"\\localhost\root\cimv2");
                 ObjectQuery objectQuery = new ObjectQuery("Select * from Win32_SerialPort");
-                ManagementObjectSearcher comPortSearcher =
+                using ManagementObjectSearcher comPortSearcher =
                                         new ManagementObjectSearcher(connectionScope, objectQuery);
-                foreach (ManagementObject obj in comPortSearcher.Get())
+                using ManagementObjectCollection comPorts = comPortSearcher.Get();
+                foreach (ManagementObject obj in comPorts)
                 {
+                    using ManagementObject comPort = obj;
                     if (obj["PNPDeviceID"] != null && obj["PNPDeviceID"].ToString().Contains("VID"))
                     {
                         String pnpID = obj["PNPDeviceID"].ToString();
@@ -1385,7 +1387,7 @@ namespace Ixdalin.GLM100C.CommunicationHandler
 		/// <value>
 		/// The test URL.
 		/// </value>
-        public string TestURL { get; set; }
+        public string TestURL { get; set; } = String.Empty;
 		#endregion
 		#region Public operations
 
@@ -2047,7 +2049,7 @@ namespace Ixdalin.GLM100C.CommunicationHandler
         {
             try
             {
-                WebClient webClient = new WebClient();
+                using WebClient webClient = new WebClient();
                 CreateTestURL();
                 string downloadedString = string.IsNullOrEmpty(TestURL) ? webClient.DownloadString(URL + updateFile) : webClient.DownloadString(TestURL + updateFile);
                 if(downloadedString.StartsWith("ï»¿"))
