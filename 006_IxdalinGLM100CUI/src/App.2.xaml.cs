@@ -129,7 +129,7 @@ namespace Ixdalin.GLM100C.UI
             string path = AppDomain.CurrentDomain.BaseDirectory + "GLM100C_Language.xml";
             if (File.Exists(path))
             {
-                var reader = XmlReader.Create(path);
+                using var reader = XmlReader.Create(path);
                 reader.ReadToFollowing("Language");
                 // Only the content of the first Language element is used; the rest of the file is
                 // ignored.

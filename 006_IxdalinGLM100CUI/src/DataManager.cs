@@ -41,7 +41,7 @@ namespace Ixdalin.GLM100C.UI
 
             OleDbConnection objConnection = new OleDbConnection("provider=Microsoft.Jet.OLEDB.4.0;"
                                                                 + "data source=" + connectionString + ";Extended Properties=\"Excel 8.0;"
-                                                                + "HDR=NO;IMEX=1;\"");
+                                                                + "HDR=YES;IMEX=1;\"");
             objConnection.Open();
 
             OleDbDataAdapter objAdapter = new OleDbDataAdapter("SELECT DISTINCT * FROM [Sheet1$]", objConnection);
@@ -49,14 +49,14 @@ namespace Ixdalin.GLM100C.UI
             {
                 System.Data.DataTable dtGoldRates = new System.Data.DataTable();
                 objAdapter.Fill(dtGoldRates);
-                if (dtGoldRates.Rows.Count > 1)
+                if (dtGoldRates.Rows.Count > 0)
                 {
                     customers = dtGoldRates.Rows.Cast<DataRow>().Select(row => new MeasurementData
                     {
                         SerialNumIndex = int.Parse(row[0].ToString()),
                         ColMeasurementData = row[1].ToString(),
                         ColMeasurementUnitType = row[2].ToString(),
-                        ColDate = DateTime.ParseExact(row[3].ToString(), "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture),
+                        ColDate = Convert.ToDateTime(row[3]),
                         ColTime = Convert.ToDateTime(row[4].ToString())
 
                     }).ToList();
@@ -213,6 +213,11 @@ namespace Ixdalin.GLM100C.UI
             }
             finally
             {
+                // A saved or failed export leaves no hidden Excel behind; a shown one stays open.
+                if (m_XlApp != null && !m_XlApp.Visible)
+                {
+                    m_XlApp.Quit();
+                }
                 ReleaseObject(m_WorkSheet);
                 ReleaseObject(m_WorkBook);
                 ReleaseObject(m_XlApp);

@@ -64,6 +64,13 @@ namespace Ixdalin.GLM100C.UI
         }
 
 
+        protected override void OnClosed(EventArgs e)
+        {
+            // A window closed after the download completed must not time out later.
+            timeoutIfNoProgress.Stop();
+            base.OnClosed(e);
+        }
+
         /// <summary>
         /// Sets up a 5 s timeout that cancels the download when no progress is reported in time.
         /// </summary>

@@ -133,6 +133,17 @@ namespace Ixdalin.GLM100C.UI
             }
             catch (ThreadInterruptedException taskInterruptedException)
             {
+                // A closing signal without a cancel request, such as after bad device data, fails
+                // the upload; a cancel ends it as cancelled.
+                if (m_UpdateWorker.CancellationPending == true)
+                {
+                    e.Cancel = true;
+                }
+                else
+                {
+                    e.Result = "Failed";
+                }
+
                 if (App.EnableAppLogger)
                 {
                     App.appLogger.LogAppData(new ApplicationLogger.ApplicationEvent(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName, System.Reflection.MethodBase.GetCurrentMethod().Name, AppEventType.Exception, taskInterruptedException.Message, taskInterruptedException.StackTrace));

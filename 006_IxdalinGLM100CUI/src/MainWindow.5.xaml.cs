@@ -96,9 +96,12 @@ namespace Ixdalin.GLM100C.UI
 
                         // uploading firmware binary to device
                         WaitHandle[] uploadWaitHandles = { m_IsUploadingBlocksDone, m_IsClosing };
-                        // Closing is cleared again before the upload. A close request that arrived
-                        // earlier would otherwise cancel the upload wait at once.
-                        m_IsClosing.Reset();
+                        // A close request that arrived while the part was read cancels the update
+                        // before the upload starts.
+                        if (m_IsClosing.WaitOne(0))
+                        {
+                            throw new ThreadInterruptedException();
+                        }
                         // The firmware requests are built from the part's bytes before the worker
                         // starts, so the worker has the full request list when it runs.
                         CommunicationBridge.Instance.CreateFirmwareRequests(data);
@@ -754,7 +757,6 @@ namespace Ixdalin.GLM100C.UI
                             }
 
                             CommunicationBridge.Instance.m_RequestCommandTimer.Stop();
-                            m_IsUpdateClicked = false;
                             this.Cursor = Cursors.Arrow;
                             btnGetData.IsEnabled = true;
                             EnableControls(Dtgrid.HasItems,false);
@@ -777,7 +779,7 @@ namespace Ixdalin.GLM100C.UI
                     App.appLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName, MethodBase.GetCurrentMethod().Name, AppEventType.ERROR, ex.Message, ex.StackTrace));
                 }
 
-                this.Cursor = Cursors.Arrow;
+                this.Dispatcher.BeginInvoke(new Action(() => this.Cursor = Cursors.Arrow));
                 UpdateActionStatus(ACTION_GET_MEASUREMENT_FAILED, true);
             }
             

@@ -276,11 +276,15 @@ namespace Ixdalin.GLM100C.UI
                 m_InsertionWatcher.Stop();
             }
 
-            Menu welcomeScreen = new Menu();
-            welcomeScreen.Show();
+            // StopWatcher may already have opened the menu and closed this window.
+            if (!m_IsHomeclicked)
+            {
+                Menu welcomeScreen = new Menu();
+                welcomeScreen.Show();
 
-            m_IsHomeclicked = true;
-            Close();
+                m_IsHomeclicked = true;
+                Close();
+            }
         }
 
         /// <summary>
@@ -695,7 +699,7 @@ namespace Ixdalin.GLM100C.UI
             // Both tests read the registry: the product name must start with Windows 10 and the
             // build be at least 15063, so Windows 10 Pro with build 19045 gives true and with
             // build 14393 gives false.
-            RegistryKey regKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion");
+            using RegistryKey regKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion");
             string productName = (string)regKey.GetValue("ProductName");
             object currentBuildNumber = regKey.GetValue("CurrentBuildNumber");
 
@@ -908,7 +912,7 @@ namespace Ixdalin.GLM100C.UI
                     row = m_Range.Row;
                     col = m_Range.Column;
                     // The first reading after a connect goes into the active cell with its unit to
-                    // the right, without moving the selection.
+                    // the right, and the unit cell is selected, as after every later reading.
                     if (IsFirstMeasure.Equals(0))
                     {
                         m_Range.Value = value;
@@ -916,6 +920,7 @@ namespace Ixdalin.GLM100C.UI
                         row = m_Range.Row;
                         col = m_Range.Column;
                         m_Range.Value = unit; 
+                        m_Range.Select();
                         IsFirstMeasure++;
                     }
                     else
@@ -959,11 +964,12 @@ namespace Ixdalin.GLM100C.UI
                         }
                         else //Enter hit left (Reverse) + new line || enter  reverse , left
                         {
-                            // Reverse layout: the same comparison moves the target column one left
-                            // instead, and value and unit go there and into the next cell.
+                            // Reverse layout: the same comparison moves the target column from the
+                            // unit just written to two cells left of its value, and value and unit
+                            // go there and into the next cell.
                             if (LastUpdatedCol++ == m_Range.Column)
                             {
-                                col--;
+                                col -= 3;
                             }
                             m_Range = m_XlApp.Cells[row, col];
                             m_Range.Select();

@@ -59,7 +59,8 @@ namespace Ixdalin.GLM100C.UI
                 }
                 if (closestNumerator == accuracy)
                 {
-                    wholePart++;
+                    // Rounds up to the next whole unit, away from zero.
+                    wholePart += input < 0 ? -1 : 1;
                     numerator = 0;
                     denominator = 1;
                     return GetWholeNumberString(isOnlyInch, wholePart);
@@ -475,6 +476,7 @@ namespace Ixdalin.GLM100C.UI
                             else
                             {
                                 txtMessageStatus.Text = ActionStatus;
+                                txtMessageStatus.ToolTip = null;
                             }
                             txtMessageStatus.Foreground = System.Windows.Media.Brushes.White;
                             if (IsActionError)

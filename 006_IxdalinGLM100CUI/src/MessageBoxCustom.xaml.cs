@@ -229,7 +229,8 @@ namespace Ixdalin.GLM100C.UI
 
         private void button1_Click(object sender, RoutedEventArgs e)
         {
-            ReturnResult = MessageBoxResult.Yes;
+            // The first button is OK in the OK layouts and Yes in the others.
+            ReturnResult = (m_Button == MessageBoxButton.OK || m_Button == MessageBoxButton.OKCancel) ? MessageBoxResult.OK : MessageBoxResult.Yes;
             Close();
         }
 

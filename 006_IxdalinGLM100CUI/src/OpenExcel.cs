@@ -56,12 +56,15 @@ namespace Ixdalin.GLM100C.UI
                 if (App.EnableAppLogger)
                     App.appLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodInfo.GetCurrentMethod().DeclaringType.FullName, MethodInfo.GetCurrentMethod().Name, AppEventType.EXCEPTION, exp.Message, exp.StackTrace));
 
+                Mouse.SetCursor(Cursors.Arrow);
                 throw;
             }
 
             finally
             {
                 //release com objects to fully kill excel process from running in the background
+                ReleaseObject(m_font);
+                ReleaseObject(m_range);
                 ReleaseObject(m_sheet);
                 ReleaseObject(m_sheets);
                 ReleaseObject(m_book);

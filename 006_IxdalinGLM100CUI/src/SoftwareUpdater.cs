@@ -70,8 +70,6 @@ namespace Ixdalin.GLM100C.UI
                     using (var response = await client.GetAsync(LATEST_VERSION_URL, cts.Token))
                     latestVersion = await response.Content.ReadAsStringAsync();
 
-                    latestVersion = "4.0.0.0";
-
 
                 }
             }
@@ -115,8 +113,8 @@ namespace Ixdalin.GLM100C.UI
 
                 var version = Assembly.GetExecutingAssembly().GetName().Version.ToString();
 
-                var currentVersionNumber = Convert.ToInt32(version.Replace(".", ""));
-                var latestVersionNumber = Convert.ToInt32(latestVersion.Replace(".", ""));
+                var currentVersionNumber = new Version(version);
+                var latestVersionNumber = new Version(latestVersion);
 
 
                 if (version == latestVersion)

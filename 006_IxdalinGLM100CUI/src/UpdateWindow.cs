@@ -248,9 +248,9 @@ namespace Ixdalin.GLM100C.UI
                     {
                         FileNames.Add(new FileDetails(_strfilename.DisplayName, _strfilename.FileName, _strfilename.CreateTime));
                     }
-                    this.Cursor = null;
                     SelectedOption = SelectionOptions.Web;
                 }
+                this.Cursor = null;
             }
             catch
             {

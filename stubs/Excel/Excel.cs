@@ -37,6 +37,11 @@ namespace Microsoft.Office.Interop.Excel
 
         /// <summary>The cells of the active sheet, by row and column from 1.</summary>
         public Cells Cells { get { return new Cells(ActiveCell.Sheet); } }
+
+        /// <summary>Ends the host program; nothing runs behind the stand-in, so nothing is left to end.</summary>
+        public void Quit()
+        {
+        }
     }
 
     public class Workbooks
