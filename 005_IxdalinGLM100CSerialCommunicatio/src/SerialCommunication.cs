@@ -4,9 +4,9 @@
  * OpenSerialPort or SendData. OpenSerialPort reopens the port and attaches OnPortDataReceived.
  * That handler drains every byte waiting in the port into one array and raises SerialDataReceived
  * with it wrapped in SerialDataEventArgs. CloseSerialPort detaches the handler and, if the port is
- * open, closes and disposes it; InitializeComportSettings then builds a new port. When EnableAppLogger is true and AppLogger is set, the methods log
- * entry and, on their normal path, exit; open, close and send also log exceptions and then rethrow
- * them.
+ * open, closes and disposes it; InitializeComportSettings then builds a new port. When
+ * EnableAppLogger is true and AppLogger is set, the methods log entry and, on their normal path,
+ * exit; open, close and send also log exceptions and then rethrow them.
  */
 using Ixdalin.GLM100C.Logger;
 using System;
