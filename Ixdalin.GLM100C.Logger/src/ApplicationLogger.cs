@@ -112,16 +112,16 @@ namespace Ixdalin.GLM100C.Logger
             // Becomes true only when the file does not exist yet. The check runs before the
             // StreamWriter opens, because opening in append mode creates the file and would hide
             // that it is new.
-            bool bFileExists = false;
+            bool bColumnRequired = false;
             // Check if the file is exits
             if (File.Exists(strPath) == false)
             {
-                bFileExists = true;
+                bColumnRequired = true;
             }
             // Open file
             writer = new StreamWriter(strPath, true);
             // If file was not exits then write heading to the file
-            if (bFileExists)
+            if (bColumnRequired)
             {
                 // Create header for each column
                 CreateColumnHeader();

@@ -49,8 +49,7 @@ namespace Ixdalin.GLM100C.Logger
 
             if (bytData != null && bytData.Length > 0)
             {
-                int nCount = bytData.Length;
-                strCnt = nCount.ToString();
+                strCnt = bytData.Length.ToString();
                 foreach (byte b in bytData)
                 {
                     // Each byte is written in decimal followed by a space. For example, bytes 0x01
