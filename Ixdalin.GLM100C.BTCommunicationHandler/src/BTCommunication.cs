@@ -145,15 +145,15 @@ namespace Ixdalin.GLM100C.BTCommunicationHandler
             }
         }
 
-        public async Task<bool> BleConnect(DeviceInformationListItem deviceName)
+        public async Task<bool> BleConnect(DeviceInformationListItem device)
         {
             try
             {
-                if (deviceName == null)
+                if (device == null)
                 {
                     return false;
                 }
-                m_BleDevice = deviceName.BLEDevice;
+                m_BleDevice = device.BLEDevice;
                 GattDeviceServicesResult services = await m_BleDevice.GetGattServicesAsync(BluetoothCacheMode.Uncached);
                 if (services.Status != GattCommunicationStatus.Success)
                 {
@@ -194,14 +194,14 @@ namespace Ixdalin.GLM100C.BTCommunicationHandler
             }
         }
 
-        public async Task<bool> Connect(DeviceInformationListItem deviceName)
+        public async Task<bool> Connect(DeviceInformationListItem device)
         {
-            DeviceInformationPairing pairing = deviceName.BLEDevice.DeviceInformation.Pairing;
+            DeviceInformationPairing pairing = device.BLEDevice.DeviceInformation.Pairing;
             if (pairing.CanPair && !pairing.IsPaired)
             {
                 await pairing.PairAsync();
             }
-            return await BleConnect(deviceName);
+            return await BleConnect(device);
         }
 
         public bool Open(string sDeviceAddress, bool deviceAlreadyConnected)
@@ -231,7 +231,7 @@ namespace Ixdalin.GLM100C.BTCommunicationHandler
             }
         }
 
-        public void Send(byte[] Stream, bool getDeviceSetting)
+        public void Send(byte[] data, bool getDeviceSetting)
         {
             try
             {
@@ -240,12 +240,12 @@ namespace Ixdalin.GLM100C.BTCommunicationHandler
                     GattWriteOption option = getDeviceSetting || !m_WriteCharacteristic.CharacteristicProperties.HasFlag(GattCharacteristicProperties.WriteWithoutResponse)
                         ? GattWriteOption.WriteWithResponse : GattWriteOption.WriteWithoutResponse;
                     DataWriter writer = new DataWriter();
-                    writer.WriteBytes(Stream);
+                    writer.WriteBytes(data);
                     m_WriteCharacteristic.WriteValueWithResultAsync(writer.DetachBuffer(), option).AsTask().Wait();
                 }
                 else
                 {
-                    m_Stream.Write(Stream, 0, Stream.Length);
+                    m_Stream.Write(data, 0, data.Length);
                     m_Stream.Flush();
                 }
             }

@@ -21,7 +21,7 @@ namespace Ixdalin.GLM100C.BTCommunicationHandler
 
         Dictionary<string, string> DeviceNames { get; set; }
         /*for ble*/
-        Task<bool> BleConnect(DeviceInformationListItem deviceName);
+        Task<bool> BleConnect(DeviceInformationListItem device);
 
         ObservableCollection<DeviceInformationListItem> foundDevices { get; set; }
 
@@ -29,7 +29,7 @@ namespace Ixdalin.GLM100C.BTCommunicationHandler
 
         bool Open(string sDeviceAddress, bool deviceAlreadyConnected);
 
-        void Send(byte[] Stream, bool getDeviceSetting);
+        void Send(byte[] data, bool getDeviceSetting);
 
         event EventHandler<BTDataEventArgs> BTDataReceived;
 
@@ -41,6 +41,6 @@ namespace Ixdalin.GLM100C.BTCommunicationHandler
 
         bool DeviceConnStatus();
 
-        Task<bool> Connect(DeviceInformationListItem deviceName);
+        Task<bool> Connect(DeviceInformationListItem device);
     }
 }

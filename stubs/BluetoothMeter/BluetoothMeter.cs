@@ -76,9 +76,9 @@ namespace Ixdalin.GLM100C.Stubs
 
         public Dictionary<string, string> DiscoverBLEDevices() => DiscoverDevices(false);
 
-        public Task<bool> BleConnect(DeviceInformationListItem deviceName) => Task.FromResult(false);
+        public Task<bool> BleConnect(DeviceInformationListItem device) => Task.FromResult(false);
 
-        public Task<bool> Connect(DeviceInformationListItem deviceName) => Task.FromResult(false);
+        public Task<bool> Connect(DeviceInformationListItem device) => Task.FromResult(false);
 
         public bool Open(string sDeviceAddress, bool deviceAlreadyConnected)
         {
@@ -87,17 +87,17 @@ namespace Ixdalin.GLM100C.Stubs
             return true;
         }
 
-        public void Send(byte[] Stream, bool getDeviceSetting)
+        public void Send(byte[] data, bool getDeviceSetting)
         {
             if (!connected) throw new SocketException((int)SocketError.NotConnected);
-            if (Stream.Length < 4 || Stream.Length != 4 + Stream[2] || Crc8(Stream.Take(Stream.Length - 1)) != Stream[^1])
+            if (data.Length < 4 || data.Length != 4 + data[2] || Crc8(data.Take(data.Length - 1)) != data[^1])
             {
                 outgoing.Add(Frame(3));
                 return;
             }
-            byte command = Stream[1];
+            byte command = data[1];
             lock (Requests) Requests.Add(command);
-            if (command == 0x50 || (command == 0x55 && Stream[3] == 0x01))
+            if (command == 0x50 || (command == 0x55 && data[3] == 0x01))
             {
                 masterCommand = command;
                 outgoing.Add(Reading(0f, command));
@@ -112,7 +112,7 @@ namespace Ixdalin.GLM100C.Stubs
             }
             else if (command == 0x55)
             {
-                int index = Stream[4];
+                int index = data[4];
                 byte[] record = new byte[17];
                 record[0] = 1;
                 record[2] = (byte)index;
