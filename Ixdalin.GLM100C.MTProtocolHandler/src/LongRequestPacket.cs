@@ -48,7 +48,7 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
         {
             get
             {
-                byte[] longRequestPacketByteArray = null;
+                byte[] longRequestPacketByteArray;
                 if (Data != null)
                 {
                     // Four fixed bytes plus the data. A new array is built on each read, so

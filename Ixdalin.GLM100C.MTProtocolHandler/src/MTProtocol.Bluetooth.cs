@@ -85,8 +85,7 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
             modecbyte |= ack;
 
             //calulate command byte as per MT Protocol specification
-            byte commandByte = 0x00;
-            commandByte = 0x53;
+            byte commandByte = 0x53;
 
             //calulate command byte array
             byte[] commandByteArray = new byte[3];
@@ -133,8 +132,7 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
             modecbyte |= reqMode;
             modecbyte |= ack;
             //calulate command byte as per MT Protocol specification
-            byte commandByte = 0x00;
-            commandByte = 0x55;
+            byte commandByte = 0x55;
             byte[] dataByte = new byte[2];
             dataByte[0] = (byte)(dataByte[0] | isack);
             dataByte[0] = (byte)(dataByte[0] | ismulti);
@@ -186,8 +184,7 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
             modecbyte |= reqMode;
             modecbyte |= ack;
             //calulate command byte as per MT Protocol specification
-            byte commandByte = 0x00;
-            commandByte = 0x55;
+            byte commandByte = 0x55;
             byte[] dataByte = new byte[2];
             dataByte[0] = (byte)(dataByte[0] | isack);
             dataByte[0] = (byte)(dataByte[0] | ismulti);
@@ -195,8 +192,7 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
             dataByte[0] = (byte)(dataByte[0] | reqMode);
             dataByte[0] = (byte)(dataByte[0] | ack);
             dataByte[1] = (byte)(reqMode | ack);    /*has additional info | get timestamps*/
-            byte index1 = Convert.ToByte(index);
-            dataByte[1] = (byte)(dataByte[1] | index1);
+            dataByte[1] = (byte)(dataByte[1] | Convert.ToByte(index));
             //calulate command byte array
             byte[] commandByteArray = new byte[5];
             commandByteArray[0] = modecbyte;
@@ -279,13 +275,12 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
                     }
                     else
                     {
-                        tempdata = new byte[SYNCCONTAINERSIZE_50C];
                         tempdata = data;
                     }
 
                     if (!IsCommand80a)
                     {
-                        if (tempdata[0] == byte.Parse("192"))
+                        if (tempdata[0] == 192)
                         {
                             byte tempdata1 = tempdata[2];
                             int datasize = IsCommand85 ? SYNCCONTAINERSIZE_50C : Convert.ToInt32(tempdata1);
@@ -301,7 +296,7 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
                                     {
                                         return;
                                     }
-                                    syncdatalist = ParseBTSyncContainerPacketDataFor50C(CreateSubArray(tempdata, 0 * datasize, datasize));
+                                    syncdatalist = ParseBTSyncContainerPacketDataFor50C(CreateSubArray(tempdata, 0, datasize));
                                 }
                                 else
                                 {
@@ -322,7 +317,7 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
 
                             }
                         }
-                        else if (tempdata[0] == byte.Parse("0"))
+                        else if (tempdata[0] == 0)
                         {
                             byte tempdata1 = tempdata[2];
                             int datasize = IsCommand85 ? SYNCCONTAINERSIZE_50C : Convert.ToInt32(tempdata1);
@@ -339,7 +334,7 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
                                         return;
                                     }
                                     syncdatalist = ParseBTExchangeContainerPacketDataFor50C(
-                                        CreateSubArray(tempdata, 0*datasize, datasize), glmCamTimestamp);
+                                        CreateSubArray(tempdata, 0, datasize), glmCamTimestamp);
                                 }
 
                                 if (ParsedSavedDataReceived != null)
@@ -349,7 +344,7 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
                             }
                         }
                     }
-                    else if (IsCommand85 && tempdata[0] == byte.Parse("0"))
+                    else if (IsCommand85 && tempdata[0] == 0)
                     {
                         byte tempdata1 = tempdata[2];
                         int datasize = IsCommand85 ? SYNCCONTAINERSIZE_50C : Convert.ToInt32(tempdata1);
@@ -366,7 +361,7 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
                                     return;
                                 }
                                 syncdatalist = ParseBTExchangeContainerPacketDataFor50C(
-                                    CreateSubArray(tempdata, 0 * datasize, datasize), glmCamTimestamp);
+                                    CreateSubArray(tempdata, 0, datasize), glmCamTimestamp);
                             }
 
                             if (ParsedSavedDataReceived != null)
@@ -636,9 +631,7 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
             }
             try
             {
-                ExchangeDataContainerPacket syncdata = new ExchangeDataContainerPacket();
-
-                syncdata = CreateExchangeContainerResponsePacketFor50C(CreateSubArray(data, 0, 19), IsGLMCamDevice);
+                ExchangeDataContainerPacket syncdata = CreateExchangeContainerResponsePacketFor50C(CreateSubArray(data, 0, 19), IsGLMCamDevice);
 
                 if (EnableAppLogger)
                 {

@@ -246,22 +246,21 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
             const byte command_num = 0x80;
             mode |= is_long_cmd;
             mode |= command_num;
-            byte command = 0x00;
-            command = 0x51;
-            byte[] checksumData = new byte[2];
+            byte command = 0x51;
+            byte[] data = new byte[2];
             // The (byte) casts keep only the low eight bits, so indexes must lie between 0 and
             // 255. For example, 300 is sent as 44, which silently selects a different range.
-            checksumData[0] = (byte)fromIndex;
-            checksumData[1] = (byte)toIndex;
+            data[0] = (byte)fromIndex;
+            data[1] = (byte)toIndex;
             // Frame that goes into the CRC: mode, command, payload length and payload. With
             // fromIndex 1 and toIndex 10 it reads C0 51 02 01 0A, and CalculateChecksum runs over
             // all five bytes.
-            byte[] data = new byte[5];
-            data[0] = mode;
-            data[1] = command;
-            data[2] = Convert.ToByte(checksumData.Length);
-            data[3] = checksumData[0];
-            data[4] = checksumData[1];
+            byte[] checksumData = new byte[5];
+            checksumData[0] = mode;
+            checksumData[1] = command;
+            checksumData[2] = Convert.ToByte(data.Length);
+            checksumData[3] = data[0];
+            checksumData[4] = data[1];
 
             if (EnableAppLogger && AppLogger != null)
             {
@@ -272,7 +271,7 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
             // Argument order matters here. The two index bytes go in as the packet payload, and
             // the five-byte frame goes in as the CRC input, because CreateLongRequestPacket's
             // third parameter is the payload and its fourth is what gets checksummed.
-            return CreateLongRequestPacket(mode, command, checksumData, data);
+            return CreateLongRequestPacket(mode, command, data, checksumData);
         }
 
         /// <summary>
@@ -293,25 +292,24 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
             const byte command_num = 0x80;
             mode |= is_long_cmd;
             mode |= command_num;
-            byte command = 0x00;
-            command = 0x04;
+            byte command = 0x04;
             // With no payload, the frame is just mode, command and a zero length byte, C0 04 00,
             // and the CRC is taken over those three bytes.
-            byte[] data = new byte[3];
-            data[0] = mode;
-            data[1] = command;
-            data[2] = 0; //CheckSum
+            byte[] checksumData = new byte[3];
+            checksumData[0] = mode;
+            checksumData[1] = command;
+            checksumData[2] = 0; // payload length
 
             // null stands for "no payload" and reaches LongRequestPacket as its data argument. The
             // CRC still comes from the three-byte frame built above.
-            byte[] checksumData = null;
+            byte[] data = null;
 
             if (EnableAppLogger && AppLogger != null)
             {
                 AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName,
                     MethodBase.GetCurrentMethod().Name, AppEventType.EXIT, String.Empty, String.Empty));
             }
-            return CreateLongRequestPacket(mode, command, checksumData, data);
+            return CreateLongRequestPacket(mode, command, data, checksumData);
         }
 
         /// <summary>
@@ -332,23 +330,22 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
             const byte command_num = 0x80;
             mode |= is_long_cmd;
             mode |= command_num;
-            byte command = 0x00;
             // Command 0x00 gives the frame C0 00 00. The CRC register starts at 0xAA, so the
             // checksum of these bytes is set by that start value and the polynomial, not by the
             // bytes alone.
-            command = 0x00;
-            byte[] data = new byte[3];
-            data[0] = mode;
-            data[1] = command;
-            data[2] = 0; //CheckSum
-            byte[] checksumData = null;
+            byte command = 0x00;
+            byte[] checksumData = new byte[3];
+            checksumData[0] = mode;
+            checksumData[1] = command;
+            checksumData[2] = 0; // payload length
+            byte[] data = null;
 
             if (EnableAppLogger && AppLogger != null)
             {
                 AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName,
                     MethodBase.GetCurrentMethod().Name, AppEventType.EXIT, String.Empty, String.Empty));
             }
-            return CreateLongRequestPacket(mode, command, checksumData, data);
+            return CreateLongRequestPacket(mode, command, data, checksumData);
         }
 
         /// <summary>
@@ -369,15 +366,14 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
             const byte command_num = 0x80;
             mode |= is_long_cmd;
             mode |= command_num;
-            byte command = 0x00;
             // Frame C0 0F 00. The shared stopwatch used for measurement dates is started by
             // parsing the reply, not by building this request.
-            command = 0x0F;
-            byte[] data = new byte[3];
-            data[0] = mode;
-            data[1] = command;
-            data[2] = 0; //CheckSum
-            byte[] checksumData = null;
+            byte command = 0x0F;
+            byte[] checksumData = new byte[3];
+            checksumData[0] = mode;
+            checksumData[1] = command;
+            checksumData[2] = 0; // payload length
+            byte[] data = null;
 
             if (EnableAppLogger && AppLogger != null)
             {
@@ -385,7 +381,7 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
                     MethodBase.GetCurrentMethod().Name, AppEventType.EXIT, String.Empty, String.Empty));
             }
             
-            return CreateLongRequestPacket(mode, command, checksumData, data);
+            return CreateLongRequestPacket(mode, command, data, checksumData);
         }
 
         /// <summary>
@@ -406,22 +402,21 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
             const byte command_num = 0x80;
             mode |= is_long_cmd;
             mode |= command_num;
-            byte command = 0x00;
             // Frame C0 06 00. Like the other requests without a payload, it differs from them only
             // in the command byte, and so in its CRC.
-            command = 0x06;
-            byte[] data = new byte[3];
-            data[0] = mode;
-            data[1] = command;
-            data[2] = 0; //CheckSum
-            byte[] checksumData = null;
+            byte command = 0x06;
+            byte[] checksumData = new byte[3];
+            checksumData[0] = mode;
+            checksumData[1] = command;
+            checksumData[2] = 0; // payload length
+            byte[] data = null;
 
             if (EnableAppLogger && AppLogger != null)
             {
                 AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName,
                     MethodBase.GetCurrentMethod().Name, AppEventType.EXIT, String.Empty, String.Empty));
             }
-            return CreateLongRequestPacket(mode, command, checksumData, data);
+            return CreateLongRequestPacket(mode, command, data, checksumData);
         }
 
         /// <summary>
@@ -442,22 +437,21 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
             const byte command_num = 0x80;
             mode |= is_long_cmd;
             mode |= command_num;
-            byte command = 0x00;
             // Frame C0 53 00. The matching parser reads only payload bytes 5 and 6 of whatever
             // reply arrives.
-            command = 0x53;
-            byte[] data = new byte[3];
-            data[0] = mode;
-            data[1] = command;
-            data[2] = 0; //CheckSum
-            byte[] checksumData = null;
+            byte command = 0x53;
+            byte[] checksumData = new byte[3];
+            checksumData[0] = mode;
+            checksumData[1] = command;
+            checksumData[2] = 0; // payload length
+            byte[] data = null;
 
             if (EnableAppLogger && AppLogger != null)
             {
                 AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName,
                     MethodBase.GetCurrentMethod().Name, AppEventType.EXIT, String.Empty, String.Empty));
             }
-            return CreateLongRequestPacket(mode, command, checksumData, data);
+            return CreateLongRequestPacket(mode, command, data, checksumData);
         }
 
         /// <summary>
@@ -481,26 +475,25 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
             const byte command_num = 0x80;
             mode |= is_long_cmd;
             mode |= command_num;
-            byte command = 0x00;
             // Same layout as the list request but with command 0x52. Indexes 1 and 10 give the
             // frame C0 52 02 01 0A, and both indexes are cut to their low byte in the same way.
-            command = 0x52;
-            byte[] checksumData = new byte[2];
-            checksumData[0] = (byte)fromIndex;
-            checksumData[1] = (byte)toIndex;
-            byte[] data = new byte[5];
-            data[0] = mode;
-            data[1] = command;
-            data[2] = Convert.ToByte(checksumData.Length);
-            data[3] = checksumData[0];
-            data[4] = checksumData[1];
+            byte command = 0x52;
+            byte[] data = new byte[2];
+            data[0] = (byte)fromIndex;
+            data[1] = (byte)toIndex;
+            byte[] checksumData = new byte[5];
+            checksumData[0] = mode;
+            checksumData[1] = command;
+            checksumData[2] = Convert.ToByte(data.Length);
+            checksumData[3] = data[0];
+            checksumData[4] = data[1];
 
             if (EnableAppLogger && AppLogger != null)
             {
                 AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName,
                     MethodBase.GetCurrentMethod().Name, AppEventType.EXIT, String.Empty, String.Empty));
             }
-            return CreateLongRequestPacket(mode, command, checksumData, data);
+            return CreateLongRequestPacket(mode, command, data, checksumData);
         }
 
         /// <summary>
@@ -521,22 +514,21 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
             const byte command_num = 0x80;
             mode |= is_long_cmd;
             mode |= command_num;
-            byte command = 0x00;
             // Frame C0 3A 00, with no payload. As in every builder, the CRC covers the three frame
             // bytes.
-            command = 0x3A;
-            byte[] data = new byte[3];
-            data[0] = mode;
-            data[1] = command;
-            data[2] = 0; //CheckSum
-            byte[] checksumData = null;
+            byte command = 0x3A;
+            byte[] checksumData = new byte[3];
+            checksumData[0] = mode;
+            checksumData[1] = command;
+            checksumData[2] = 0; // payload length
+            byte[] data = null;
 
             if (EnableAppLogger && AppLogger != null)
             {
                 AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName,
                     MethodBase.GetCurrentMethod().Name, AppEventType.EXIT, String.Empty, String.Empty));
             }
-            return CreateLongRequestPacket(mode, command, checksumData, data);
+            return CreateLongRequestPacket(mode, command, data, checksumData);
         }
 
         /// <summary>
@@ -557,8 +549,7 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
             const byte command_num = 0x80;
             mode |= is_long_cmd;
             mode |= command_num;
-            byte command = 0x00;
-            command = 0x3B;
+            byte command = 0x3B;
 
             // Only four bits carry the block number, so it wraps modulo 16: block 18 is sent as 2.
             // A negative blockNumber keeps its sign through %, and the unchecked casts that follow
@@ -575,29 +566,29 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
             // The payload is the block byte, the chunk length, then the chunk. chunkData must not
             // be null, and must be at most 253 bytes so that both the chunk length and the payload
             // length (chunk + 2) fit in one byte; the (byte) casts truncate longer lengths.
-            byte[] checksumData = new byte[2 + chunkData.Length];
-            checksumData[0] = block_num_Type;
-            checksumData[1] = (byte)chunkData.Length;
+            byte[] data = new byte[2 + chunkData.Length];
+            data[0] = block_num_Type;
+            data[1] = (byte)chunkData.Length;
             // An empty chunk is accepted and gives a two-byte payload of block byte and a zero
             // length.
             if (chunkData.Length > 0)
             {
-                Array.Copy(chunkData, 0, checksumData, 2, chunkData.Length);
+                Array.Copy(chunkData, 0, data, 2, chunkData.Length);
             }
             // Full frame for the CRC: mode, 0x3B, payload length, then the payload. A four-byte
             // chunk for block 2 with type 1 gives C0 3B 06 21 04 followed by the four chunk bytes.
-            byte[] data = new byte[3 + checksumData.Length];
-            data[0] = mode;
-            data[1] = command;
-            data[2] = (byte)checksumData.Length;
-            Array.Copy(checksumData, 0, data, 3, checksumData.Length);
+            byte[] checksumData = new byte[3 + data.Length];
+            checksumData[0] = mode;
+            checksumData[1] = command;
+            checksumData[2] = (byte)data.Length;
+            Array.Copy(data, 0, checksumData, 3, data.Length);
 
             if (EnableAppLogger && AppLogger != null)
             {
                 AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName,
                     MethodBase.GetCurrentMethod().Name, AppEventType.EXIT, String.Empty, String.Empty));
             }
-            return CreateLongRequestPacket(mode, command, checksumData, data);
+            return CreateLongRequestPacket(mode, command, data, checksumData);
         }
 
         /// <summary>
@@ -627,8 +618,7 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
             const byte command_num = 0x80;
             mode |= is_long_cmd;
             mode |= command_num;
-            byte command = 0x00;
-            command = is85cmd ? (byte)0x55 : (byte)0x50;
+            byte command = is85cmd ? (byte)0x55 : (byte)0x50;
 
             // Payload byte 0 starts as 0x20 | 0x40 = 0x60, and byte 1 stays 0. In the 85 case the
             // next step replaces the first byte with 0x01.
@@ -637,7 +627,7 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
             data[0] |= master_conf;
             data[0] |= is_long_cmd;
 
-            data[0] = is85cmd ? (byte)0x01 : (byte)data[0];
+            data[0] = is85cmd ? (byte)0x01 : data[0];
             // Frame for the CRC: C0 50 02 60 00 in the non-85 case and C0 55 02 01 00 in the 85
             // case. rfb[3] repeats the 0x01 choice already made in data[0], so the payload and the
             // checksummed frame agree on both paths.
@@ -645,8 +635,8 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
             rfb[0] = mode;
             rfb[1] = command;
             rfb[2] = (byte)data.Length;
-            rfb[3] = is85cmd ? Convert.ToByte(0x01) : (byte)data[0];
-            rfb[4] = (byte)data[1];
+            rfb[3] = is85cmd ? (byte)0x01 : data[0];
+            rfb[4] = data[1];
 
             if (EnableAppLogger && AppLogger != null)
             {
@@ -680,8 +670,7 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
             const byte command_num = 0x80;
             mode |= is_long_cmd;
             mode |= command_num;
-            byte command = 0x00;
-            command = 0x55;
+            byte command = 0x55;
 
             const byte master_conf = 0x20;
             byte[] data = new byte[2];
@@ -693,7 +682,7 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
             rfb[1] = command;
             rfb[2] = (byte)data.Length;
             rfb[3] = data[0];
-            rfb[4] = (byte)data[1];
+            rfb[4] = data[1];
             if (EnableAppLogger && AppLogger != null)
             {
                 AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName,
@@ -1562,7 +1551,7 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
                     MethodBase.GetCurrentMethod().Name, AppEventType.ENTRY, String.Empty, String.Empty));
             }
 
-            RequestPacket cmd_rfb = null;
+            RequestPacket cmd_rfb;
             try
             {
                 // Builds the request from mode, command, payload (possibly null) and the CRC8 of
@@ -2328,7 +2317,7 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
                 measurement_sec = measurement_sec + (current_elapsedtimeinms / 1000);
 
                 responsePacket.MeasurementDateTime = DateTime.Now.AddSeconds(-measurement_sec);
-                if (data[10] == byte.Parse("63") && !Enum.IsDefined(typeof(MeasurementUnitType), responsePacket.MeasurementType))
+                if (data[10] == 63 && !Enum.IsDefined(typeof(MeasurementUnitType), responsePacket.MeasurementType))
                 {
                     responsePacket.UsabilityErrors = Convert.ToString(BitConverter.ToSingle(CreateSubArray(data, 7, 3), 0), CultureInfo.CurrentCulture);
                 }
@@ -2484,11 +2473,10 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
 
             try
             {
-                SyncContainerPacket responsePacket = new SyncContainerPacket();
                 // Copies the first 33 bytes, so bytes past the container are ignored and fewer
                 // than 33 bytes throw.
                 byte[] packetData = CreateSubArray(data, 0, SYNCCONTAINERSIZE);
-                responsePacket = CreateSyncContainerResponsePacket(packetData);
+                SyncContainerPacket responsePacket = CreateSyncContainerResponsePacket(packetData);
 
                 if (EnableAppLogger && AppLogger != null)
                 {
@@ -2524,11 +2512,10 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
             }
             try
             {
-                SyncContainerPacket responsePacket = new SyncContainerPacket();
                 // Copies the first 20 bytes. The frame header stays at offsets 0 to 2, so the 50C
                 // field offsets start at 3.
                 byte[] packetData = CreateSubArray(data, 0, SYNCCONTAINERSIZE_50C);
-                responsePacket = CreateSyncContainerResponsePacketFor50C(packetData);
+                SyncContainerPacket responsePacket = CreateSyncContainerResponsePacketFor50C(packetData);
 
                 if (EnableAppLogger && AppLogger != null)
                 {
@@ -2571,7 +2558,7 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
             // The CRC register starts at 0xAA. Both request checksums and reply checks use this
             // start value together with the polynomial.
             int idx_ = 0;
-            char cur_c_ = (char)'0';
+            char cur_c_ = '0';
             int cur_u_ = 0;
             int ui8_ = 0xAA;
 
@@ -2580,15 +2567,14 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
             // 4 | 0 = 0xC0.
             string inputData = ByteArrayToHexString(data);
 
-            char[] inputBchar = new char[51];  // assuming this does not exceed 51 digits
-            inputBchar = inputData.ToCharArray();
+            char[] inputBchar = inputData.ToCharArray();
 
             // The do-while reads before it tests, so the input must hold at least one byte; an
             // empty array makes the first read throw IndexOutOfRangeException. Each pass consumes
             // two characters, and the loop ends once the index passes the last character.
             do
             {
-                cur_c_ = (char)inputBchar[idx_];
+                cur_c_ = inputBchar[idx_];
                 idx_++;
 
                 //hex digit to value
@@ -2601,7 +2587,7 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
                 {
                     //combine upper & lower
                     cur_u_ <<= 4;
-                    cur_c_ = (char)inputBchar[idx_];
+                    cur_c_ = inputBchar[idx_];
                     idx_++;
 
                     //hex digit to value
@@ -2645,12 +2631,12 @@ namespace Ixdalin.GLM100C.MTProtocolHandler
             // becomes (0x154 ^ 0xA6) & 0xFF = 0xF2.
             for (int i = 0; i < 8; i++) // evaluate bits from high bit down
             {
-                int data_high_bit_ = (int)(checksum & 0x80); //consider highest bit as w/ hex it's LSB
+                int data_high_bit_ = checksum & 0x80; //consider highest bit as w/ hex it's LSB
                 if (data_high_bit_ > 0) { data_high_bit_ = 1; }
                 else { data_high_bit_ = 0; }
 
                 //compare top most bits
-                if (Convert.ToBoolean(!(data_high_bit_ == ((ui8Data >> (7 - i)) & 0x01))))
+                if (!(data_high_bit_ == ((ui8Data >> (7 - i)) & 0x01)))
                 {
                     //different -> xor crc polynom, AFTER shift !!
                     checksum = ((checksum << 1) ^ GENERATORPOLYNOMIAL);
