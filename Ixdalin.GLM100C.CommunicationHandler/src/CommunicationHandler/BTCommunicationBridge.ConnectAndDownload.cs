@@ -64,7 +64,7 @@ namespace Ixdalin.GLM100C.CommunicationHandler
                 m_MTProtocolObj.ParsedBluetoothDataReceived -= OnMeasureDataReceived;
                 m_MTProtocolObj.ParsedSavedDataReceived -= OnSavedDataReceived;
                 var isble = false;
-                isGLM120 = (deviceName.Contains(m_sGLM120C) || deviceName.Contains(m_sGLM150C) || deviceName.Contains(m_sGLM400C) || deviceName.Contains(m_sGLM400CL)) ? true : false;
+                isGLM120 = deviceName.Contains(m_sGLM120C) || deviceName.Contains(m_sGLM150C) || deviceName.Contains(m_sGLM400C) || deviceName.Contains(m_sGLM400CL);
 
                 if (!connected)
                 {
@@ -95,7 +95,7 @@ namespace Ixdalin.GLM100C.CommunicationHandler
                 {
                     isConnSuccess = m_BTCommunicationObj.Open(m_BTCommunicationObj.DeviceNames[deviceName], connected);
                 }
-                var issendall = (deviceName.Contains(m_sGLM50C)) ? true : false;
+                var issendall = deviceName.Contains(m_sGLM50C);
                 if ((isConnSuccess || isble || connected) )
                 {
                     classicConnected = true;
@@ -107,7 +107,7 @@ namespace Ixdalin.GLM100C.CommunicationHandler
                             m_BTCommunicationObj.Send(longCommand, true);
                             m_BTCommunicationObj.BTDataReceived += OnBluetoothDataReceived;
                             Thread.Sleep(5000);
-                            lastIndex = (int)m_MTProtocolObj.lastSavedMeasurementIndex;
+                            lastIndex = m_MTProtocolObj.lastSavedMeasurementIndex;
                         }
                     }
                     if (downloadData == false)
@@ -295,7 +295,7 @@ namespace Ixdalin.GLM100C.CommunicationHandler
         }
         private void ReturnSavedMeasurementToUI(ExchangeDataContainerPacket exchangeDataContainerPacket)
         {
-            if (Ixdalin.GLM100C.CommunicationHandler.BTCommunicationBridge.Instance.SavedMeasurementDataReceived != null)
+            if (Instance.SavedMeasurementDataReceived != null)
                 Instance.SavedMeasurementDataReceived(this, new BTSavedMeasurementDataEventArgs(exchangeDataContainerPacket));
         }
 
@@ -367,7 +367,7 @@ namespace Ixdalin.GLM100C.CommunicationHandler
                 AppLogger.LogAppData(new ApplicationLogger.ApplicationEvent(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName, System.Reflection.MethodBase.GetCurrentMethod().Name, AppEventType.OnMethodEntry, string.Empty, string.Empty));
             try
             {
-                if (Ixdalin.GLM100C.CommunicationHandler.BTCommunicationBridge.Instance.OnConnectClick != null)
+                if (Instance.OnConnectClick != null)
                     Instance.OnConnectClick(this, new EventArgs());
                 StartBTComm(btDeviceName, downloadData, alreadyConnected);               
             }
