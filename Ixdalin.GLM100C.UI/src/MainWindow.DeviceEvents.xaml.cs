@@ -136,15 +136,15 @@ namespace Ixdalin.GLM100C.UI
                                         BG_Buttons.Visibility = System.Windows.Visibility.Hidden;
                                     }
                                 }
-                                catch (Exception ex2)
+                                catch (Exception ex)
                                 {
                                     if (App.EnableAppLogger)
                                     {
                                         App.appLogger.LogAppData(new Logger.ApplicationLogger.ApplicationEvent(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName,
                                                                                                            System.Reflection.MethodBase.GetCurrentMethod().Name,
                                                                                                            Logger.AppEventType.Error,
-                                                                                                           ex2.Message,
-                                                                                                           ex2.StackTrace));
+                                                                                                           ex.Message,
+                                                                                                           ex.StackTrace));
                                     }
                                 }
                             }));

@@ -235,7 +235,7 @@ namespace Ixdalin.GLM100C.UI
                         this.Dtgrid.ScrollIntoView(this.Dtgrid.SelectedValue);
 
                         UpdateActionStatus(string.Empty, false);
-                        if (((System.Windows.Controls.ItemsControl)this.Dtgrid).Items.Count >= MTProtocol.m_lastSavedMeasurementIndex)
+                        if (this.Dtgrid.Items.Count >= MTProtocol.m_lastSavedMeasurementIndex)
                         {
                             this.btnGetData.IsEnabled = true;
                             this.btnGetData.Opacity = 1.0;
@@ -493,7 +493,7 @@ namespace Ixdalin.GLM100C.UI
             var formattedValue = string.Empty;
             string formatUnit = string.Empty;
             var unitMeasurement = Settings.Default.MnuCM ? "centimeter" : Settings.Default.MnuMM ? "millimeter" : Settings.Default.MnuFeet ? "feet" : Settings.Default.MnuInch ? "inch" : Settings.Default.MnuTaiFeet ? "taifeet" : "meter";
-            Double displayresult = Convert.ToDouble(0);
+            Double displayresult = 0;
             switch (unitMeasurement)
             {
                 case "meter":

@@ -908,7 +908,7 @@ namespace Ixdalin.GLM100C.UI
                 // move the active cell onto the written cells for the next call.
                 if (m_XlApp.ActiveCell != null)
                 {
-                    m_Range = m_XlApp.ActiveCell as Microsoft.Office.Interop.Excel.Range;
+                    m_Range = m_XlApp.ActiveCell;
                     row = m_Range.Row;
                     col = m_Range.Column;
                     // The first reading after a connect goes into the active cell with its unit to

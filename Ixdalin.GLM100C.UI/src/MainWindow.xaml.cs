@@ -541,10 +541,10 @@ namespace Ixdalin.GLM100C.UI
             ManagementClass win32ComputerSystemClass = new ManagementClass("Win32_ComputerSystem");
             if (win32ComputerSystemClass.GetInstances().Count != 0)
             {
-                foreach (ManagementObject obj1 in win32ComputerSystemClass.GetInstances())
+                foreach (ManagementObject computerSystem in win32ComputerSystemClass.GetInstances())
                 {
                     Console.WriteLine("\nMachine Make: {0}",
-                                 obj1["Manufacturer"].ToString());
+                                 computerSystem["Manufacturer"].ToString());
                 }
             }
         }
