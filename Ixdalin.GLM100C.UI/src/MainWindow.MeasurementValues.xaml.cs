@@ -49,7 +49,7 @@ namespace Ixdalin.GLM100C.UI
         /// unchanged and no string is assigned here. Any exception clears m_IsPercent, is logged
         /// and is rethrown to the caller.
         /// </summary>
-        private MeasurementValue GetFloatMeasurementData(ExchangeDataContainerPacket syncContainer)
+        private MeasurementValue GetFloatMeasurementData(ExchangeDataContainerPacket exchangeContainer)
         {
             if (App.EnableAppLogger)
                 App.appLogger.LogAppData(new ApplicationLogger.ApplicationEvent(MethodBase.GetCurrentMethod().DeclaringType.FullName, MethodBase.GetCurrentMethod().Name,
@@ -59,15 +59,15 @@ namespace Ixdalin.GLM100C.UI
                 MeasurementValue measurementValue = new MeasurementValue();
                 // Starts from the raw device value, which every branch below rescales or
                 // reformats.
-                float data = syncContainer.Result;
+                float data = exchangeContainer.Result;
                 float multiplier = 1f;
-                if (syncContainer.MeasurementType == MeasurementUnitType.DISTANCE || syncContainer.MeasurementType == MeasurementUnitType.OFFSET
-                    || syncContainer.MeasurementType == MeasurementUnitType.HEIGHTINDIRECT || syncContainer.MeasurementType == MeasurementUnitType.DISTANCEADDTION
-                    || syncContainer.MeasurementType == MeasurementUnitType.DISTANCESUBTRACTION)
+                if (exchangeContainer.MeasurementType == MeasurementUnitType.DISTANCE || exchangeContainer.MeasurementType == MeasurementUnitType.OFFSET
+                    || exchangeContainer.MeasurementType == MeasurementUnitType.HEIGHTINDIRECT || exchangeContainer.MeasurementType == MeasurementUnitType.DISTANCEADDTION
+                    || exchangeContainer.MeasurementType == MeasurementUnitType.DISTANCESUBTRACTION)
                 {
                     // For all linear types the factor comes from the selected length unit, so data
                     // is in that unit before any branch below formats it.
-                    multiplier = GetMetricConversionFactor(m_MetricUnit, syncContainer.MeasurementType);
+                    multiplier = GetMetricConversionFactor(m_MetricUnit, exchangeContainer.MeasurementType);
                     data = data * multiplier;
 
                     // When the Unit format is feet and inch
@@ -163,18 +163,18 @@ namespace Ixdalin.GLM100C.UI
                     else
                         measurementValue.StringMeasurementValue = data.ToString();
                 }
-                else if (syncContainer.MeasurementType == MeasurementUnitType.AREA || syncContainer.MeasurementType == MeasurementUnitType.VOLUME
-                    || syncContainer.MeasurementType == MeasurementUnitType.AREATAI)
+                else if (exchangeContainer.MeasurementType == MeasurementUnitType.AREA || exchangeContainer.MeasurementType == MeasurementUnitType.VOLUME
+                    || exchangeContainer.MeasurementType == MeasurementUnitType.AREATAI)
                 {
                     // The same length-unit factor is handed to GetAreaOrVolume, which is expected
                     // to apply it per dimension; the result is formatted with GetRoundFormat
                     // whatever the unit.
-                    multiplier = GetMetricConversionFactor(m_MetricUnit, syncContainer.MeasurementType);
-                    data = GetAreaOrVolume(syncContainer.MeasurementType, data, multiplier);
+                    multiplier = GetMetricConversionFactor(m_MetricUnit, exchangeContainer.MeasurementType);
+                    data = GetAreaOrVolume(exchangeContainer.MeasurementType, data, multiplier);
                     int roundoff = int.Parse(Math.Truncate(Convert.ToDouble(data)).ToString());
                     measurementValue.StringMeasurementValue = string.Format(CultureInfo.CurrentCulture, GetRoundFormat(roundoff), data);
                 }
-                else if (syncContainer.MeasurementType == MeasurementUnitType.ANGLE || syncContainer.MeasurementType == MeasurementUnitType.SLOPE)
+                else if (exchangeContainer.MeasurementType == MeasurementUnitType.ANGLE || exchangeContainer.MeasurementType == MeasurementUnitType.SLOPE)
                 {
                     // Converts from the device's angle value into the selected angle unit before
                     // the unit-specific formatting below.
@@ -189,7 +189,7 @@ namespace Ixdalin.GLM100C.UI
                             m_IsPercent = false;
                         else
                         {
-                            data = GetAngleData(AngleUnitType.AngleUnit_Percent, syncContainer.Result);
+                            data = GetAngleData(AngleUnitType.AngleUnit_Percent, exchangeContainer.Result);
                             iterminal = (int)Math.Round(Convert.ToDouble(data));
                             m_IsPercent = true;
                         }
